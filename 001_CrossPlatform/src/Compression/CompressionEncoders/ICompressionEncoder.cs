@@ -1,0 +1,12 @@
+/*
+ * Contract for encoding a byte array asynchronously into new bytes.
+ */
+using System.Threading.Tasks;
+
+namespace Compression.CompressionEncoders
+{
+    public interface ICompressionEncoder
+    {
+        Task<byte[]> Encode(byte[] content);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+namespace CrossPlatform.Event
+{
+	public class CancelEventArgs : EventArgs
+	{
+		public bool Cancel {
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using CrossPlatform.Services;
+
+namespace CrossPlatform.Event
+{
+	public sealed class CloseContentPageEvent : ServiceEvent
+	{
+		public static volatile int sID;
+
+		public static int ID { 
+			get {
+				if (sID == 0)
+					sID = ServicesBus.Instance.RegisterEvent ();
+				return sID;
+			}
+		}
+
+		public override int EventID {
+			get {
+				return CloseContentPageEvent.ID;
+			}
+		}
+
+		public bool IsNotInPageHistory {
+			get;
+			set;
+		}
+	}
+}

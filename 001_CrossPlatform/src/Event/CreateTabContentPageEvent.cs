@@ -1,0 +1,39 @@
+using System;
+using CrossPlatform.Services;
+
+namespace CrossPlatform.Event
+{
+	public sealed class CreateTabContentPageEvent : ServiceEvent
+	{
+		public static volatile int sID;
+
+		public static int ID { 
+			get {
+				if (sID == 0)
+					sID = ServicesBus.Instance.RegisterEvent ();
+				return sID;
+			}
+		}
+
+		public override int EventID {
+			get {
+				return CreateTabContentPageEvent.ID;
+			}
+		}
+
+		public string Title {
+			get;
+			set;
+		}
+
+		public Type ViewType {
+			get;
+			set;
+		}
+
+		public object ViewModel {
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace CrossPlatform.Files
+{
+    public class StorageFilesRepositoryEntry
+    {
+        public string Token { get; set; }
+
+        public string Name { get; set; }
+
+        public string FilePath { get; set; }
+
+    }
+}

@@ -1,0 +1,19 @@
+/*
+ * Trace event kinds. Each value is a separate bit, so values can be combined bitwise.
+ */
+namespace CrossPlatform.Logging
+{
+    public enum TraceEventType
+    {
+        Critical = 0x0001,
+        Error = 0x0002,
+        Warning = 0x0004,
+        Information = 0x0008,
+        Verbose = 0x0010,
+        Start = 0x0100,
+        Stop = 0x0200,
+        Suspend = 0x0400,
+        Resume = 0x0800,
+        Transfer = 0x1000,
+    }
+}

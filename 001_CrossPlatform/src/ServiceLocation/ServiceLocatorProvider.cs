@@ -1,0 +1,7 @@
+/*
+ * Delegate that returns the current IServiceLocator.
+ */
+namespace CrossPlatform.ServiceLocation
+{
+    public delegate IServiceLocator ServiceLocatorProvider();
+}

@@ -1,0 +1,53 @@
+using System;
+using Xamarin.Forms;
+
+namespace CrossPlatform.UI.Controls
+{
+	public class BindableToolbarItem : ToolbarItem
+	{
+		public BindableToolbarItem()
+		{
+			InitVisibility();
+		}
+
+		public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(
+				nameof(BindableToolbarItem),
+				typeof(bool),
+				typeof(ToolbarItem),
+				defaultValue: true,
+				defaultBindingMode: BindingMode.TwoWay,
+				propertyChanged: OnIsVisibleChanged);
+
+		public bool IsVisible
+		{
+			set { SetValue(IsVisibleProperty, value); }
+			get { return (bool)GetValue(IsVisibleProperty); }
+		}
+
+		void InitVisibility()
+		{
+			OnIsVisibleChanged(this, false, IsVisible);
+		}
+
+		static void OnIsVisibleChanged(BindableObject bindable, object oldvalue, object newvalue)
+		{
+			var obj = bindable as BindableToolbarItem;
+			if (obj != null && obj.Parent == null)
+				return;
+
+			var tollBarItem = bindable as BindableToolbarItem;
+			if (tollBarItem != null)
+			{
+				var toolbarItems = ((ContentPage)tollBarItem.Parent).ToolbarItems;
+				if (((bool)newvalue) && !toolbarItems.Contains(tollBarItem))
+				{
+					Device.BeginInvokeOnMainThread(() => toolbarItems.Add(tollBarItem));
+				}
+				else if (!((bool)newvalue) && toolbarItems.Contains(tollBarItem))
+				{
+					Device.BeginInvokeOnMainThread(() => toolbarItems.Remove(tollBarItem));
+				}
+			}
+		}
+	}
+}

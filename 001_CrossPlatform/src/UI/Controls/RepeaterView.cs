@@ -1,0 +1,6 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace CrossPlatform.UI.Controls
+{
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace CrossPlatform.UI.Controls
+{
+	public partial class ResponsiveLayout : ResponsiveLayoutBase
+	{
+	}
+}

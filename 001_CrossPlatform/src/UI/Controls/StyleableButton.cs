@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace CrossPlatform.UI.Controls
+{
+	public class StyleableButton : Button
+    {
+		public StyleableButton()
+        { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace quizjefit.braromex.Models.Api
+{
+    
+    public enum ApiNewActivityGroupResult
+    {
+        OK,
+        DuplicateName,
+        NoSuchActivity
+    }
+}

@@ -1,0 +1,9 @@
+namespace quizjefit.braromex.Models.Api
+{
+    
+    public enum ApiNewScoreResult
+    {
+        OK,
+        Error
+    }
+}

@@ -1,0 +1,11 @@
+namespace quizjefit.braromex.Models.Api
+{
+    
+    public enum ApiUserLoginResult
+    {
+        IsLoggedIn,
+        UserIsLocked,
+        AuthenticationFailure,
+        ServerFailsToRespond
+    }
+}
