@@ -106,7 +106,8 @@ namespace CrossPlatform.Collection
             {
                 Ancestor = ancestorVM,
                 ShowChildrenState = showChildrenState,
-                IsHiddenByParent = ancestorVM != null && ancestorVM.ShowChildrenState == 2
+                // An ancestor still at 0 goes to 2 below, so its first child is hidden as well.
+                IsHiddenByParent = ancestorVM != null && (ancestorVM.ShowChildrenState == 2 || ancestorVM.ShowChildrenState == 0)
             };
 
             _items.Insert(index, vm);

@@ -40,24 +40,27 @@ namespace CrossPlatform.Extensions
 
 			int start = index;
 			int crlf = stream.FindCRLF(start);
-			if (crlf == -1)
-				return -1;
 
-			for (int i = start; i < crlf; i++) {
-				if (stream [i] == HttpConstants.ColonByte) {
-					
-					// Compare headerName
-					if (string.Compare (HttpConstants.DefaultHttpEncoding.GetString (stream, start, i - start),
-						    headerName, StringComparison.OrdinalIgnoreCase) == 0) {
+			// One header line at a time, up to the empty line that ends the headers.
+			while (crlf > start) {
+				for (int i = start; i < crlf; i++) {
+					if (stream [i] == HttpConstants.ColonByte) {
 						
-						// Extract value
-						headerValue = HttpConstants.DefaultHttpEncoding.GetString (stream, i + 1, crlf - i - 1);
-						return start;
+						// Compare headerName
+						if (string.Compare (HttpConstants.DefaultHttpEncoding.GetString (stream, start, i - start),
+							    headerName, StringComparison.OrdinalIgnoreCase) == 0) {
+							
+							// Extract value
+							headerValue = HttpConstants.DefaultHttpEncoding.GetString (stream, i + 1, crlf - i - 1);
+							return start;
+						}
+						
+						break;
 					}
-					
-					start = crlf + 2;
-					break;
 				}
+
+				start = crlf + 2;
+				crlf = stream.FindCRLF(start);
 			}
 
 			return -1;
@@ -174,7 +177,7 @@ namespace CrossPlatform.Extensions
 		{
 			int length = bytes.Length;
 
-			if (length == 0 || length > 16)
+			if (length == 0 || length > 8)
 				throw new ArgumentException("Bytes array length is invalid");
 
 			UInt64 result = 0;

@@ -53,12 +53,17 @@ namespace CrossPlatform.Helpers
             public string source { get; set; }
         }
 
+        /// <summary>
+        /// Host of the Graph API; a host program may point it elsewhere.
+        /// </summary>
+        public static string GraphBaseAddress = "https://graph.facebook.com";
+
         public static async Task<FacebookUserProfile> GetFacebookProfileAsync(string accessToken)
         {
 
             var facebookProfile = default(FacebookUserProfile);
             var requestUrl =
-                "https://graph.facebook.com/v2.7/me/?fields=name,id,email,picture,location,locale,cover,age_range,birthday,devices,first_name,last_name,gender,hometown,is_verified,languages&access_token=" +
+                GraphBaseAddress + "/v2.7/me/?fields=name,id,email,picture,location,locale,cover,age_range,birthday,devices,first_name,last_name,gender,hometown,is_verified,languages&access_token=" +
                 accessToken;
 
             var httpClient = new HttpClient();

@@ -10,28 +10,6 @@ using System.Collections.Generic;
 
 namespace CrossPlatform.Network
 {
-	/// <summary>
-	/// Indicates what the bytes of the message contain
-	/// </summary>
-	public enum CommMessageContentType
-	{
-		Text,
-		Html,
-		Xml,
-		Json,
-		Binary,
-		/// <summary>
-		/// MediaTypeToCommMessageContentType returns UrlEncodedFormData but maps every multipart
-		/// type to Multipart, never MultipartFormData.
-		/// </summary>
-		MultipartFormData,	
-		UrlEncodedFormData,  
-		Multipart,
-		Image,	
-		Audio,
-		Pdf,
-	}
-
     /// <summary>
     /// One part of a message; which of Bytes, UrlEncodedFormDataContent and MultipartContent is
     /// filled depends on ContentType.

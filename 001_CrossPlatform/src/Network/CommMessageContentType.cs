@@ -3,6 +3,9 @@
  */
 namespace CrossPlatform.Network
 {
+    /// <summary>
+    /// Indicates what the bytes of the message contain
+    /// </summary>
     public enum CommMessageContentType
     {
         Text = 0,
@@ -16,6 +19,11 @@ namespace CrossPlatform.Network
         Pdf,
         UrlEncodedFormData,
         Multipart,
+        /// <summary>
+        /// MediaTypeToCommMessageContentType returns UrlEncodedFormData but maps every multipart
+        /// type to Multipart, never MultipartFormData.
+        /// </summary>
+        MultipartFormData,
         Unknown
     }
 }

@@ -259,6 +259,19 @@ namespace CrossPlatform.Services
 		}
 
 		/// <summary>
+		/// The popped page's view model gets a ViewModelUnboundEvent addressed only to it, and the
+		/// page itself gets a PageRemovedEvent addressed to the page.
+		/// </summary>
+		void OnNavigationPagePopped(object sender, NavigationEventArgs e)
+		{
+			if (e.Page.BindingContext != null)
+			{
+				ServicesBus.Instance.Events[em.ViewModelUnboundEvent.ID].Dispatch(this, new em.ViewModelUnboundEvent() { BoundedToPage = e.Page }, e.Page.BindingContext);
+			}
+			ServicesBus.Instance.Events[em.PageRemovedEvent.ID].Dispatch(this, new em.PageRemovedEvent(), e.Page);
+		}
+
+		/// <summary>
 		/// Does nothing; it is attached and detached together with the Popped handler.
 		/// </summary>
 		void OnNavigationPagePoppedToRoot(object sender, NavigationEventArgs e)

@@ -16,6 +16,9 @@ namespace quizjefit.Helpers
         // key for the Google Maps geocoding web service
         private const string clientGeoCoding = "YOUR_GOOGLE_MAPS_API_KEY";
 
+        // base address of the geocoding web service (the host may set it)
+        public static string BaseAddress = "https://maps.googleapis.com";
+
         // internal data classes and enum
         public class GeoPoint
         {
@@ -60,7 +63,7 @@ namespace quizjefit.Helpers
         {
             GeoPoint result = null;
             // geocoding request to GOOGLE MAP API REST
-            using (WebResponse response = await WebRequest.Create(string.Format("https://maps.googleapis.com/maps/api/geocode/json?address={0}&key={1}", locationName, clientGeoCoding))
+            using (WebResponse response = await WebRequest.Create(string.Format("{0}/maps/api/geocode/json?address={1}&key={2}", BaseAddress, locationName, clientGeoCoding))
                 .GetResponseAsync())
             {
                 // create simple stream reader from the stream

@@ -99,7 +99,7 @@ namespace QuizJeFit.Model
         {
             get
             {
-                if (Activity.ActivityType != ApiActivityType.Exercises || LocationsResults.Count == 0) return false;
+                if (Activity.ActivityType != (int)ApiActivityType.ActivityWithExercises || LocationsResults.Count == 0) return false;
 
                 foreach (LocationResult locationResult in LocationsResults)
                 {
@@ -123,7 +123,7 @@ namespace QuizJeFit.Model
         public ActivityLog(ApiActivity activity, IList<ApiLocationScore> locationsScores = null)
         {
             _activity = activity;
-            if (activity.ActivityType == ApiActivityType.Exercises && locationsScores != null)
+            if (activity.ActivityType == (int)ApiActivityType.ActivityWithExercises && locationsScores != null)
             {
                 // Fill list with locationResults
                 foreach (ApiLocation location in activity.Locations)
@@ -155,7 +155,7 @@ namespace QuizJeFit.Model
             }
 
             // Now add the new locations
-            if (activity.ActivityType == ApiActivityType.Exercises)
+            if (activity.ActivityType == (int)ApiActivityType.ActivityWithExercises)
             {
                 foreach (ApiLocation location in activity.Locations)
                 {

@@ -71,7 +71,7 @@ namespace QuizJeFit.Model
                 if (!string.IsNullOrEmpty(ImageUri))
                 {
                     var url = ImageUri;
-                    if (ImageUri.StartsWith("file://")) url = string.Format("{0}/{1}", "https://www.trailgame.example", ImageUri.Substring(7));
+                    if (ImageUri.StartsWith("file://")) url = string.Format("{0}/{1}", QuizJeFit.Service.ApiClient.ApiUrl, ImageUri.Substring(7));
                     return new UriImageSource
                     {
                         Uri = new System.Uri(url),

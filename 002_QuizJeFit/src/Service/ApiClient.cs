@@ -19,7 +19,7 @@ namespace QuizJeFit.Service
 
         private HttpClient _client;
 
-        public const string ApiUrl = "https://www.app-server.example";
+        public static string ApiUrl = "https://www.app-server.example";
 
         public static ApiClient Instance
         {
@@ -42,7 +42,7 @@ namespace QuizJeFit.Service
             }
         }
 
-        public async Task<String> GetStringAsync(String pathStr, KeyValuePair<String, String>[] parms = null)
+        public async Task<String> GetStringAsync(String pathStr, params KeyValuePair<String, String>[] parms)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace QuizJeFit.Service
             return null;
         }
 
-        public async Task<PostResult> PostAsync(String pathStr, KeyValuePair<String, String>[] parms)
+        public async Task<PostResult> PostAsync(String pathStr, params KeyValuePair<String, String>[] parms)
         {
             PostResult result = new PostResult();
 

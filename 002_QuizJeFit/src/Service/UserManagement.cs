@@ -28,7 +28,7 @@ namespace QuizJeFit.Service
                 using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(responseStr)))
                 {
                     ApiRegisterUserResponse response = (ApiRegisterUserResponse)resultSerializer.ReadObject(stream);
-                    if (response.RegistrationResult == ApiUserRegistrationResult.Success)
+                    if (response.RegistrationResult == ApiUserRegistrationResult.IsRegistered)
                     {
                         AppRepository.Instance.Model.User = new User
                         {
@@ -65,7 +65,7 @@ namespace QuizJeFit.Service
                 using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(responseStr)))
                 {
                     ApiLoginUserResponse response = (ApiLoginUserResponse)resultSerializer.ReadObject(stream);
-                    if (response.LoginResult == ApiUserLoginResult.Succes)
+                    if (response.LoginResult == ApiUserLoginResult.IsLoggedIn)
                     {
                         AppRepository.Instance.Model.User = new User
                         {
@@ -107,7 +107,7 @@ namespace QuizJeFit.Service
                 using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(responseStr)))
                 {
                     DeRegisterUserResponse response = (DeRegisterUserResponse)resultSerializer.ReadObject(stream);
-                    if (response.DeRegisterResult == DeRegisterUserResult.Success || response.DeRegisterResult == DeRegisterUserResult.UserDoesntExist)
+                    if (response.DeRegisterResult == DeRegisterUserResult.IsDeRegistered || response.DeRegisterResult == DeRegisterUserResult.UserDoesntExist)
                     {
                         AppRepository.Instance.Model.Reset();
                         AppRepository.Instance.SaveModel();

@@ -11,9 +11,6 @@ using QuizJeFit.Model;
 using QuizJeFit.Service;
 using QuizJeFit.View.Pages;
 using quizjefit.braromex.Models.Api;
-using quizjefit.braromex.Models.Api.Device;
-using quizjefit.braromex.Models.Api.Generic;
-using quizjefit.braromex.Models.Api.Profile;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,7 +19,7 @@ using Xamarin.Forms;
 
 namespace QuizJeFit.ViewModel
 {
-    class ActivitiesViewModel : BindableBase
+    public class ActivitiesViewModel : BindableBase
     {        
         #region Fields
 
@@ -206,8 +203,9 @@ namespace QuizJeFit.ViewModel
 
                         switch (activityLog.Activity.ActivityType)
                         {
-                            case (int)ApiEnums.ActivityType.E_Mission:
-                            case (int)ApiEnums.ActivityType.E_Question:
+                            case (int)ApiActivityType.ActivityWithExercises:
+                            case (int)ApiActivityType.OrganisedWalkingActivity:
+                            case (int)ApiActivityType.OrganisedBikingActivity:
                                 {
                                     IsLoading = true;
                                     ApiHelper.RetrieveActivityResult retrieveActivityResult = await ApiHelper.RetrieveActivityAsync(activityLog.Activity.ID, userId);
@@ -249,7 +247,7 @@ namespace QuizJeFit.ViewModel
                                     break;                                        
                                 }
 
-                            case (int)ApiEnums.ActivityType.E_Route:
+                            case (int)ApiActivityType.FollowRouteActivity:
                                 {
                                     ApiActivity apiActivity = new ApiActivity()
                                     {
@@ -286,11 +284,11 @@ namespace QuizJeFit.ViewModel
                     {
                         string extraText = null;
 
-                        if (activityLog.Activity.ActivityType == (int)ApiEnums.ActivityType.E_Mission)
+                        if (activityLog.Activity.ActivityType == (int)ApiActivityType.ActivityWithExercises)
                         {
                             extraText = "Als de activiteit nog beschikbaar is op de server kan je deze later nog wel terug toevoegen.\nLet dan wel op: de opdrachten/ vragen die je nu al hebt afgehandeld kan je later niet meer opnieuw doen.";
                         }
-                        else if (activityLog.Activity.ActivityType == (int)ApiEnums.ActivityType.E_Question)
+                        else if (activityLog.Activity.ActivityType == (int)ApiActivityType.OrganisedWalkingActivity || activityLog.Activity.ActivityType == (int)ApiActivityType.OrganisedBikingActivity)
                         {
                             extraText = "Je kan deze 'route' activiteit alleen terug toevoegen indien het bestand nog op de server staat.";
                         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using CrossPlatform.ComponentModel;
-using quizjefit.Common.Models;
 using quizjefit.braromex.Models.Api;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
@@ -14,7 +13,6 @@ using CrossPlatform.Services;
 using System.Threading.Tasks;
 using CrossPlatform.Event;
 using QuizJeFit.View.Pages;
-using CrossPlatform.Logic;
 using QuizJeFit.Model;
 
 namespace QuizJeFit.ViewModel
@@ -260,7 +258,7 @@ namespace QuizJeFit.ViewModel
 							ApiNewActivityGroupResponse newActivityGroupResponse = (ApiNewActivityGroupResponse)ser.ReadObject (stream);
 
 							// now set the activity groups if everything is OK
-							if (newActivityGroupResponse.Result == ApiNewActivityGroupResponse.NewActivityGroupResult.OK)
+							if (newActivityGroupResponse.Result == ApiNewActivityGroupResult.OK)
 							{
 								SetActivityGroups (newActivityGroupResponse.Groups);
 							}

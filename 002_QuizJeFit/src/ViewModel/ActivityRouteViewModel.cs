@@ -309,7 +309,7 @@ namespace QuizJeFit.ViewModel
                     // Check if the user is within reach of any of the locations
                     foreach (LocationViewModel locationVM in LocationViewModels)
                     {
-                        if (Activity.ActivityType == BraroMex.Models.Api.Types.ActivityTypeEnum.OpdrachtLocaties && locationVM.AllFinished)
+                        if (Activity.ActivityType == (int)ApiActivityType.ActivityWithExercises && locationVM.AllFinished)
                         {
                             continue;
                         }
@@ -561,7 +561,7 @@ namespace QuizJeFit.ViewModel
                     OnPropertyChanged(nameof(DoExercisesLabelText));
 
                     //Notify that the exercises of a location are within reach
-                    if (value != 0 && Activity.ActivityType == BraroMex.Models.Api.Types.ActivityTypeEnum.OpdrachtLocaties)
+                    if (value != 0 && Activity.ActivityType == (int)ApiActivityType.ActivityWithExercises)
                     {
                         OnExerciseWithinReach?.Invoke(this, null);
                     }

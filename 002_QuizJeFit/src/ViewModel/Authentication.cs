@@ -13,9 +13,6 @@ using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 using quizjefit.braromex.Models.Api;
-using quizjefit.braromex.Models.Api.Device;
-using quizjefit.braromex.Models.Api.Generic;
-using quizjefit.braromex.Models.Api.Profile;
 using QuizJeFit.Model;
 
 namespace QuizJeFit.ViewModel
@@ -99,7 +96,7 @@ namespace QuizJeFit.ViewModel
                             var registerResult = await UserManagement.RegisterUserAsync(EmailAddress, Password, FirstName, LastName);
                             IsLoading = false;
 
-                            if (registerResult.RegistrationResult == ApiRegisterUserResponse.RegistrationResult.Successful)
+                            if (registerResult.RegistrationResult == ApiUserRegistrationResult.IsRegistered)
                             {
                                 // Open main page
                                 LandingPageHelper.OpenLandingPage(this, true);
@@ -169,10 +166,10 @@ namespace QuizJeFit.ViewModel
                     _loginCmd = new TRelayCommand<object>(async (o) =>
                     {
                         IsLoading = true;
-                        var loginResult = await UserManagement.LoginUserAsync(User.UserAccountType.EmailAccount, EmailAddress, Password);
+                        var loginResult = await UserManagement.LoginUserAsync(User.UserAccountType.EmailAccount, EmailAddress, Password, null, null, null);
                         IsLoading = false;
 
-                        if (loginResult.LoginResult == ApiLoginUserResponse.LoginResult.Successful)
+                        if (loginResult.LoginResult == ApiUserLoginResult.IsLoggedIn)
                         {
                             // Open main page
                             LandingPageHelper.OpenLandingPage(this, true);
@@ -354,7 +351,7 @@ namespace QuizJeFit.ViewModel
             var loginResult = await UserManagement.LoginFacebookUserAsync(facebookUserProfile.name, facebookUserProfile.email, facebookUserProfile.id);
             IsLoading = false;
 
-            if (loginResult.LoginResult == ApiLoginUserResponse.LoginResult.Successful)
+            if (loginResult.LoginResult == ApiUserLoginResult.IsLoggedIn)
             {
                 // Open main page
                 LandingPageHelper.OpenLandingPage(this, true);

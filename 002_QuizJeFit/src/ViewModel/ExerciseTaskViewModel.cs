@@ -3,7 +3,7 @@ using System.Linq;
 using CrossPlatform.ComponentModel;
 using CrossPlatform.Services;
 using CrossPlatform.Event;
-using CrossPlatform.Timer;
+using Timer = CrossPlatform.Timer.Timer;
 using System.Threading;
 using CrossPlatform.Command;
 using Xamarin.Forms;
@@ -97,7 +97,7 @@ namespace QuizJeFit.ViewModel
         {
             get
             {
-                return String.Format("{0}/Activity/GetImage?imageId=", "https://backend.example");
+                return String.Format("{0}/Activity/GetImage?imageId=", ApiClient.ApiUrl);
             }
         }
 

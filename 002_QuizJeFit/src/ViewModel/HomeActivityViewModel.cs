@@ -1,4 +1,3 @@
-using quizjefit.Common.Models;
 using quizjefit.braromex.Models.Api;
 
 namespace QuizJeFit.ViewModel

@@ -11,7 +11,6 @@ using QuizJeFit.View.Pages;
 using QuizJeFit.Model;
 using QuizJeFit.Event;
 using CrossPlatform.Command;
-using CrossPlatform.CustomObservableCollection;
 using Xamarin.Forms;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -204,7 +203,7 @@ namespace QuizJeFit.ViewModel
                     var dialog = new ExtMessageDialog("De score kon niet ingestuurd worden. Kijk of je een internet verbinding hebt en tik op de 'Opnieuw proberen' toets", "Er is een fout opgetreden", "Opnieuw proberen", "Annuleren");
                     var dialogResult = await dialog.ShowAsync();
 
-                    if (dialogResult == ContentDialog.ContentDialogResult.SecondaryButton)
+                    if (dialogResult == ContentDialog.ContentDialogResult.Secondary)
                         postScore = false;
                 }
             }

@@ -235,7 +235,7 @@ namespace QuizJeFit.ViewModel
             }
             else
             {
-                await new ExtMessageDialog("De lijst van organisators kan niet opgehaald worden. Gelieve later terug te proberen.", "Fout").ShowAsync();
+                await new ExtMessageDialog("De lijst van organisators kan niet opgehaald worden. Gelieve later terug te proberen.", "Fout", "Sluiten").ShowAsync();
             }
         }
 
@@ -267,7 +267,7 @@ namespace QuizJeFit.ViewModel
             }
             else
             {
-                await new ExtMessageDialog("De lijst van activiteiten kan niet opgehaald worden. Gelieve later terug te proberen.", "Fout").ShowAsync();
+                await new ExtMessageDialog("De lijst van activiteiten kan niet opgehaald worden. Gelieve later terug te proberen.", "Fout", "Sluiten").ShowAsync();
             }
         }
 
@@ -313,7 +313,7 @@ namespace QuizJeFit.ViewModel
             }
             else
             {
-                await new ExtMessageDialog(result.ErrorMsg, "Fout").ShowAsync();
+                await new ExtMessageDialog(result.ErrorMsg, "Fout", "Sluiten").ShowAsync();
             }
         }
 
@@ -340,7 +340,7 @@ namespace QuizJeFit.ViewModel
             }
             else
             {
-                await new ExtMessageDialog(result.ErrorMsg, "Fout").ShowAsync();
+                await new ExtMessageDialog(result.ErrorMsg, "Fout", "Sluiten").ShowAsync();
             }
         }
 
@@ -365,7 +365,7 @@ namespace QuizJeFit.ViewModel
             }
             else
             {
-                await new ExtMessageDialog("De server vanwaar een route moet opgehaald worden is niet bereikbaar!\nMogelijke oorzaken: uw toestel heeft geen verbinding met het Internet of de server is tijdelijk niet bereikbaar. Probeer dan later opnieuw.", "Fout").ShowAsync();
+                await new ExtMessageDialog("De server vanwaar een route moet opgehaald worden is niet bereikbaar!\nMogelijke oorzaken: uw toestel heeft geen verbinding met het Internet of de server is tijdelijk niet bereikbaar. Probeer dan later opnieuw.", "Fout", "Sluiten").ShowAsync();
                 RetrieveFailed = true;
             }
         }

@@ -6,19 +6,16 @@ using System.Windows.Input;
 
 using CrossPlatform.ComponentModel;
 using CrossPlatform.Command;
-using CrossPlatform.Controls;
 using CrossPlatform.UI.Controls;
 using CrossPlatform.Event;
 using CrossPlatform.Services;
 
 using QuizJeFit.Service;
-using QuizJeFit.View.Controls;
 using QuizJeFit.View.Pages;
 using QuizJeFit.Event;
 using QuizJeFit.Helpers;
 using QuizJeFit.Model;
 
-using gps.Plugin;
 
 namespace QuizJeFit.ViewModel
 {
@@ -101,7 +98,7 @@ namespace QuizJeFit.ViewModel
                 {
                     if (locationScore.Scores.Count > 0)
                     {
-                        if ((await new ExtMessageDialog("Je hebt deze activiteit vroeger al eens gedaan en toen een of meer opdrachten/vragen afgehandeld.\n\nJe kan de activiteit nu verder doen maar de al afgewerkte opdrachten/vragen kunnen niet meer opgeroepen worden.", "Opgelet", "Ga toch verder", "Annuleer", null).ShowAsync()) == ContentDialog.ContentDialogResult.Cancel)
+                        if ((await new ExtMessageDialog("Je hebt deze activiteit vroeger al eens gedaan en toen een of meer opdrachten/vragen afgehandeld.\n\nJe kan de activiteit nu verder doen maar de al afgewerkte opdrachten/vragen kunnen niet meer opgeroepen worden.", "Opgelet", "Ga toch verder", "Annuleer", null).ShowAsync()) == ContentDialog.ContentDialogResult.Secondary)
                         {
                             goOn = false;
                         }
@@ -129,7 +126,7 @@ namespace QuizJeFit.ViewModel
 
                     // open the right page
                     OpenContentPageEvent ev = new OpenContentPageEvent() { KeepPageHistory = true, PagesToPopCount = _selectionDepth + 1 };
-                    if (result.Activity.ActivityType != (int)ApiActivityType.Trail)
+                    if (result.Activity.ActivityType != (int)ApiActivityType.FollowRouteActivity)
                     {
                         ActivityInfoViewModel infoVM = new ActivityInfoViewModel(result.Activity, activityLog, true) ;
                         ev.ViewType = typeof(ActivityInfoPage);

@@ -5,18 +5,15 @@ using System.Windows.Input;
 
 using CrossPlatform.ComponentModel;
 using CrossPlatform.Command;
-using CrossPlatform.Controls;
 using CrossPlatform.UI.Controls;
 using CrossPlatform.Event;
 using CrossPlatform.Services;
 
 using QuizJeFit.Service;
-using QuizJeFit.View.Controls;
 using QuizJeFit.View.Pages;
 using QuizJeFit.Event;
 using QuizJeFit.Helpers;
 
-using gps.Plugin;
 
 namespace QuizJeFit.ViewModel
 {

@@ -3,7 +3,6 @@ using CrossPlatform.ComponentModel;
 using CrossPlatform.Event;
 using quizjefit.braromex.Models.Api;
 using QuizJeFit.Model;
-using QuizJeFit.Resources;
 using QuizJeFit.Service;
 using QuizJeFit.View.Pages;
 using System;

@@ -12,7 +12,6 @@ using QuizJeFit.Service;
 using QuizJeFit.View.Pages;
 using QuizJeFit.Event;
 using quizjefit.braromex.Models.Api;
-using gps.Plugin;
 using QuizJeFit.Helpers;
 
 namespace QuizJeFit.ViewModel

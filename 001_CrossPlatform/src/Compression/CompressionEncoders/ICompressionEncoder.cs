@@ -3,7 +3,7 @@
  */
 using System.Threading.Tasks;
 
-namespace Compression.CompressionEncoders
+namespace CrossPlatform.Compression.CompressionEncoders
 {
     public interface ICompressionEncoder
     {

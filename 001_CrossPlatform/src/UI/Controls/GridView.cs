@@ -166,7 +166,7 @@ namespace CrossPlatform.UI.Controls
 
                 cellView.GestureRecognizers.Add(new TapGestureRecognizer()
                 {
-                    Command = new Command(async (obj) => await HandleTap(cellView))
+                    Command = new Xamarin.Forms.Command(async (obj) => await HandleTap(cellView))
                 });
 
                 Children.Add(cellView);

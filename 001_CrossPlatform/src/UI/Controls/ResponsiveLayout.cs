@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace CrossPlatform.UI.Controls
 {
-	public class ResponsiveLayout : ResponsiveLayoutBase
+	public partial class ResponsiveLayout : ResponsiveLayoutBase
 	{
 		public static readonly BindableProperty SFlowProperty = BindableProperty.CreateAttached(
 			"SFlow",
@@ -13,7 +13,7 @@ namespace CrossPlatform.UI.Controls
 			new ResponsiveLayoutFlow());
 
 		public static ResponsiveLayoutFlow GetSFlow(BindableObject bindable) => (ResponsiveLayoutFlow)bindable.GetValue(SFlowProperty);
-		public static void SetSFlow(BindableObject bindable, int value) => bindable.SetValue(SFlowProperty, value);
+		public static void SetSFlow(BindableObject bindable, ResponsiveLayoutFlow value) => bindable.SetValue(SFlowProperty, value);
 
 		public static readonly BindableProperty MFlowProperty = BindableProperty.CreateAttached(
 			"MFlow",
@@ -22,7 +22,7 @@ namespace CrossPlatform.UI.Controls
 			new ResponsiveLayoutFlow());
 
 		public static ResponsiveLayoutFlow GetMFlow(BindableObject bindable) => (ResponsiveLayoutFlow)bindable.GetValue(MFlowProperty);
-		public static void SetMFlow(BindableObject bindable, int value) => bindable.SetValue(MFlowProperty, value);
+		public static void SetMFlow(BindableObject bindable, ResponsiveLayoutFlow value) => bindable.SetValue(MFlowProperty, value);
 
 		public static readonly BindableProperty LFlowProperty = BindableProperty.CreateAttached(
 			"LFlow",
@@ -31,7 +31,7 @@ namespace CrossPlatform.UI.Controls
 			new ResponsiveLayoutFlow());
 
 		public static ResponsiveLayoutFlow GetLFlow(BindableObject bindable) => (ResponsiveLayoutFlow)bindable.GetValue(LFlowProperty);
-		public static void SetLFlow(BindableObject bindable, int value) => bindable.SetValue(LFlowProperty, value);
+		public static void SetLFlow(BindableObject bindable, ResponsiveLayoutFlow value) => bindable.SetValue(LFlowProperty, value);
 
 		public static readonly BindableProperty XLFlowProperty = BindableProperty.CreateAttached(
 			"XLFlow",
@@ -40,7 +40,7 @@ namespace CrossPlatform.UI.Controls
 			new ResponsiveLayoutFlow());
 
 		public static ResponsiveLayoutFlow GetXLFlow(BindableObject bindable) => (ResponsiveLayoutFlow)bindable.GetValue(XLFlowProperty);
-		public static void SetXLFlow(BindableObject bindable, int value) => bindable.SetValue(XLFlowProperty, value);
+		public static void SetXLFlow(BindableObject bindable, ResponsiveLayoutFlow value) => bindable.SetValue(XLFlowProperty, value);
 
 		public static readonly BindableProperty XXLFlowProperty = BindableProperty.CreateAttached(
 			"XXLFlow",
@@ -49,7 +49,7 @@ namespace CrossPlatform.UI.Controls
 			new ResponsiveLayoutFlow());
 
 		public static ResponsiveLayoutFlow GetXXLFlow(BindableObject bindable) => (ResponsiveLayoutFlow)bindable.GetValue(XXLFlowProperty);
-		public static void SetXXLFlow(BindableObject bindable, int value) => bindable.SetValue(XXLFlowProperty, value);
+		public static void SetXXLFlow(BindableObject bindable, ResponsiveLayoutFlow value) => bindable.SetValue(XXLFlowProperty, value);
 
 		public ResponsiveLayout()
 		{

@@ -125,7 +125,7 @@ namespace CrossPlatform.UI.Controls
 
 					// The child is placed at its column start plus its Left/Top offsets, using its
 					// cached size rather than the column width.
-					Layout.LayoutChildIntoBoundingRegion(colInfo.Element, new Rectangle(currentColX + offsetFromColSpacing + colInfo.Left, y + colInfo.Top, childW, childH));
+					Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(colInfo.Element, new Rectangle(currentColX + offsetFromColSpacing + colInfo.Left, y + colInfo.Top, childW, childH));
 					// Each advance is the column's share of the usable width plus the gap taken
 					// before it. With 12 columns, usable width 380 and spans 4,4,4, the columns
 					// start at 0, 136.67 and 273.33, and the last one ends at 400.

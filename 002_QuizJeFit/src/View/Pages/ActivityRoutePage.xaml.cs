@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using QuizJeFit.View.Controls;
 using QuizJeFit.View.Views;
 
 namespace QuizJeFit.View.Pages

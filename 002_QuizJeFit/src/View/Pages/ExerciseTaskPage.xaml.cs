@@ -2,8 +2,6 @@ using CrossPlatform.UI.Controls;
 using Plugin.Media.Abstractions;
 using Plugin.Settings;
 using quizjefit.braromex.Models.Api;
-using QuizJeFit.Models;
-using QuizJeFit.Models.Services;
 using QuizJeFit.View.Views;
 using QuizJeFit.ViewModel;
 using System;

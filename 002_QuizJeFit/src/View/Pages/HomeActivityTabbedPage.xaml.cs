@@ -68,7 +68,7 @@ namespace QuizJeFit.View.Pages
 				TabPages.Add (scoreTabPage);
 				scoreTabPage.TabPageUnselected += (object s, TabPage.TabPageUnselectedEventArgs e) => {
 					ServicesBus.Instance.Events [CrossPlatform.Event.PageRemovedEvent.ID].Dispatch (this, new CrossPlatform.Event.PageRemovedEvent (), e.ViewContentPage);
-					ServicesBus.Instance.Events [CrossPlatform.Event.ViewModelUnboundEvent.ID].Dispatch (this, new CrossPlatform.Event.ViewModelUnboundEvent () { BoundedToPage = scoreTabPage }, scoreViewModel);
+					ServicesBus.Instance.Events [CrossPlatform.Event.ViewModelUnboundEvent.ID].Dispatch (this, new CrossPlatform.Event.ViewModelUnboundEvent () { BoundedToPage = e.ViewContentPage }, scoreViewModel);
 				};
 			}
 			TabPages.Add (new TabPage (

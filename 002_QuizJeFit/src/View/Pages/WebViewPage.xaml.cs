@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using QuizJeFit.Model;
-using QuizJeFit.View.Controls;
 using QuizJeFit.ViewModel;
 
 namespace QuizJeFit.View.Pages
@@ -14,7 +13,7 @@ namespace QuizJeFit.View.Pages
             InitializeComponent();
 
             Title = viewModel.Title;
-            WebViewCtrl.Source = string.Format("{0}/{1}", "https://www.quizsite.example", viewModel.Source);
+            WebViewCtrl.Source = string.Format("{0}/{1}", QuizJeFit.Service.ApiClient.ApiUrl, viewModel.Source);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace QuizJeFit.View.Views
             }
 
             vm.OnExerciseWithinReach += OnExerciseWithinReach;
-            if (vm.Activity.ActivityType == Model.ActivityType.RouteTracking && vm.WithinReachLocationNumber != 0)
+            if (vm.Activity.ActivityType == (int)quizjefit.braromex.Models.Api.ApiActivityType.ActivityWithExercises && vm.WithinReachLocationNumber != 0)
             {
                 OnExerciseWithinReach(this, null);
             }

@@ -3,7 +3,7 @@ using CrossPlatform.Services;
 
 namespace QuizJeFit.Event
 {
-    public sealed class ExerciseSolutionPostedEvent : ServiceEvent
+    public sealed class UserMessagePostedEvent : ServiceEvent
     {
         // class level data and methods
         static public volatile int sID = 0;
@@ -23,8 +23,5 @@ namespace QuizJeFit.Event
         {
             get { return ID; }
         }
-
-        // instance level data and methods
-        public int ExerciseID { get; set; }
     }
 }
