@@ -49,19 +49,7 @@ namespace Device
                     return 2;
                 }
             }
-            server = server ?? ServerHost.Start();
-            Console.WriteLine("[apparaat] server: " + server);
-            QuizJeFit.Service.ApiClient.ApiUrl = server;
-            quizjefit.Helpers.GeoCoding.BaseAddress = server;
-            CrossPlatform.Helpers.FacebookClient.GraphBaseAddress = server;
-            CrossPlatform.ViewModel.FacebookLoginViewModel.DialogBaseAddress = server;
-
-            HttpActivity.Listen();
-            FormsPlatform.Init();
-            QuizJeFit.App.ScreenWidth = ScreenInfo.Width;
-            QuizJeFit.App.ScreenHeight = ScreenInfo.Height;
-            _app = UiThread.Instance.Run(() => Task.FromResult<Application>(new QuizJeFit.App(Environment.UserName)));
-            UiThread.Instance.Run(() => { _app.SendStart(); return Task.CompletedTask; });
+            Start(server);
             Show();
 
             string line;
@@ -74,23 +62,58 @@ namespace Device
                     Console.WriteLine("> " + line);
                 if (line == "quit")
                     break;
-                try
-                {
-                    UiThread.Instance.Run(() => ExecuteAsync(line));
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine("[fout] " + ex.Message);
-                }
-                Show();
+                Console.WriteLine(Execute(line));
             }
             return 0;
         }
 
-        private static void Show()
+        /// <summary>
+        /// What the platform project does when the phone starts the app: the settings, the platform, the app.
+        /// </summary>
+        public static Application Start(string server)
+        {
+            server = server ?? ServerHost.Start();
+            Console.WriteLine("[apparaat] server: " + server);
+            QuizJeFit.Service.ApiClient.ApiUrl = server;
+            quizjefit.Helpers.GeoCoding.BaseAddress = server;
+            CrossPlatform.Helpers.FacebookClient.GraphBaseAddress = server;
+            CrossPlatform.ViewModel.FacebookLoginViewModel.DialogBaseAddress = server;
+
+            AppDomain.CurrentDomain.FirstChanceException += (s, e) => Console.WriteLine("DEBUGFC " + e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + e.Exception.TargetSite);
+            HttpActivity.Listen();
+            FormsPlatform.Init();
+            QuizJeFit.App.ScreenWidth = ScreenInfo.Width;
+            QuizJeFit.App.ScreenHeight = ScreenInfo.Height;
+            _app = UiThread.Instance.Run(() => Task.FromResult<Application>(new QuizJeFit.App(Environment.UserName)));
+            UiThread.Instance.Run(() => { _app.SendStart(); return Task.CompletedTask; });
+            return _app;
+        }
+
+        /// <summary>
+        /// Runs one command line and answers the screen that follows.
+        /// </summary>
+        public static string Execute(string line)
+        {
+            try
+            {
+                UiThread.Instance.Run(() => ExecuteAsync(line));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("[fout] " + ex.Message);
+            }
+            return Screenshot();
+        }
+
+        public static string Screenshot()
         {
             Settle();
-            Console.WriteLine(UiThread.Instance.Run(() => Task.FromResult(Screen.Render(_app))));
+            return UiThread.Instance.Run(() => Task.FromResult(Screen.Render(_app)));
+        }
+
+        private static void Show()
+        {
+            Console.WriteLine(Screenshot());
         }
 
         /// <summary>
@@ -166,6 +189,9 @@ namespace Device
                 case "photo":
                     CrossMedia.NextPhoto = Path.GetFullPath(line.Substring(5).Trim());
                     Console.WriteLine("[camera] volgende foto: " + CrossMedia.NextPhoto);
+                    break;
+                case "debug":
+                    Console.WriteLine("DEBUG main=" + _app.MainPage + " stack=" + string.Join(",", _app.MainPage.Navigation.NavigationStack.Select(p => p.GetType().Name)) + " inflight=" + HttpActivity.InFlight);
                     break;
                 default:
                     Console.WriteLine(Usage);
