@@ -1,6 +1,7 @@
 /*
  * Device stand-in for the phone/platform project: the platform services Xamarin.Forms asks for
- * (what Forms.Init sets up on a phone): the UI thread, timers, font sizes, the screen, resources.
+ * (what Forms.Init sets up on a phone): the UI thread, timers, font sizes, the screen, resources,
+ * the app's storage.
  */
 using System;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Plugin.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -89,7 +91,7 @@ namespace Device
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException("Het apparaat heeft geen geïsoleerde opslag.");
+            return new AppStorage();
         }
 
         public void OpenUriAction(Uri uri)
@@ -143,6 +145,33 @@ namespace Device
         public override Size ScaledScreenSize => new Size(Width, Height);
 
         public override double ScalingFactor => Scale;
+    }
+
+    /// <summary>
+    /// The app's own storage (Forms keeps its image cache there): the device's data folder.
+    /// </summary>
+    public class AppStorage : IIsolatedStorageFile
+    {
+        private static string Full(string path) => Path.Combine(CrossSettings.Folder, path);
+
+        public Task CreateDirectoryAsync(string path)
+        {
+            Directory.CreateDirectory(Full(path));
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
     }
 
     public class SystemResources : ISystemResourcesProvider

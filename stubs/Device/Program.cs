@@ -79,7 +79,6 @@ namespace Device
             CrossPlatform.Helpers.FacebookClient.GraphBaseAddress = server;
             CrossPlatform.ViewModel.FacebookLoginViewModel.DialogBaseAddress = server;
 
-            AppDomain.CurrentDomain.FirstChanceException += (s, e) => Console.WriteLine("DEBUGFC " + e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + e.Exception.TargetSite);
             HttpActivity.Listen();
             FormsPlatform.Init();
             QuizJeFit.App.ScreenWidth = ScreenInfo.Width;
@@ -190,9 +189,6 @@ namespace Device
                     CrossMedia.NextPhoto = Path.GetFullPath(line.Substring(5).Trim());
                     Console.WriteLine("[camera] volgende foto: " + CrossMedia.NextPhoto);
                     break;
-                case "debug":
-                    Console.WriteLine("DEBUG main=" + _app.MainPage + " stack=" + string.Join(",", _app.MainPage.Navigation.NavigationStack.Select(p => p.GetType().Name)) + " inflight=" + HttpActivity.InFlight);
-                    break;
                 default:
                     Console.WriteLine(Usage);
                     break;
@@ -237,7 +233,6 @@ namespace Device
                     background.Popup.SendBackgroundClick();
                     break;
                 case VisualElement element when Touch.EffectOf(element) != null && element.IsEnabled:
-                    Console.WriteLine("DEBUG " + (element as CrossPlatform.UI.Controls.ContentButton)?.Command + " / " + (element as CrossPlatform.UI.Controls.ContentButton)?.CommandParameter + " " + (element as CrossPlatform.UI.Controls.ContentButton)?.Command?.CanExecute((element as CrossPlatform.UI.Controls.ContentButton)?.CommandParameter));
                     Touch.Tap(element);
                     break;
                 default:

@@ -13,5 +13,15 @@ namespace QuizJeFit.View.Pages
 
             InitializeComponent();
         }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // The scores of the activities are not notified: bind again to show them as they are now
+            object viewModel = BindingContext;
+            BindingContext = null;
+            BindingContext = viewModel;
+        }
     }
 }
