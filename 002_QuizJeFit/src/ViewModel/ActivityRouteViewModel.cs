@@ -408,7 +408,8 @@ namespace QuizJeFit.ViewModel
                 else
                 {
                     IsOnTrack = false;
-                    _visibleLocationCircles.All(e => e.Key.IsWithinReach = false);
+                    foreach (var e in _visibleLocationCircles)
+                        e.Key.IsWithinReach = false;
                     _visibleLocationCircles.Clear();
                     WithinReachLocationNumber = 0;
                 }

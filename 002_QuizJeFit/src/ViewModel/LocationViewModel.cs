@@ -133,7 +133,16 @@ namespace QuizJeFit.ViewModel
             _activityLog = activityLog;
         }
 
-        private void StartNextExerciseTask()
+        public System.Windows.Input.ICommand StartExercisesCmd
+        {
+            get
+            {
+                // from the LocationPage: its exercises take its place
+                return new TRelayCommand<Object>(o => { _activeExerciseIndex = 0; StartNextExerciseTask(1); });
+            }
+        }
+
+        private void StartNextExerciseTask(int pagesToPopCount = 0)
         {
             _activeExerciseTaskVM = new ExerciseTaskViewModel(Location.ID, Location.Exercises[_activeExerciseIndex], _activity, _activityLog);
             _activeExerciseTaskVM.OnExerciseFinished += OnExerciseFinished;
@@ -141,7 +150,8 @@ namespace QuizJeFit.ViewModel
             {
                 ViewType = typeof(ExerciseTaskPage),
                 ViewModel = _activeExerciseTaskVM,
-                KeepPageHistory = true
+                KeepPageHistory = true,
+                PagesToPopCount = pagesToPopCount
             };
             ServicesBus.Instance.Events[OpenContentPageEvent.ID].Dispatch(this, ev);
         }

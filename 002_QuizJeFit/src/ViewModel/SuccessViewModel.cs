@@ -14,7 +14,7 @@ namespace QuizJeFit.ViewModel
         public ActivityLog ActivityLog { get; set; }
 
         public bool HasSolutionDescription { get { return !String.IsNullOrEmpty(SolutionDescription); } }
-        public int TotalScore { get { return ActivityLog.TotalScore; } }
+        public int TotalScore { get { return ActivityLog.TotalScore + Points; } }
         public string RequiredTimeStr { get { return TimeSpan.FromSeconds(RequiredSeconds).ToString(@"hh\:mm\:ss"); } }
     }
 }

@@ -71,13 +71,18 @@ namespace QuizJeFit.View.Pages
 					ServicesBus.Instance.Events [CrossPlatform.Event.ViewModelUnboundEvent.ID].Dispatch (this, new CrossPlatform.Event.ViewModelUnboundEvent () { BoundedToPage = e.ViewContentPage }, scoreViewModel);
 				};
 			}
-			TabPages.Add (new TabPage (
+			UserMessagesViewModel userMessageVM = null;
+			TabPage messagesTabPage = new TabPage (
 				"Berichten",
 				Device.RuntimePlatform == Device.iOS ? "share_messages.png" : "",
 				"", () => {
-					UserMessagesViewModel userMessageVM = new UserMessagesViewModel (actRouteVM);
+					userMessageVM = new UserMessagesViewModel (actRouteVM);
 					return (UserMessagesPage)Activator.CreateInstance (typeof (UserMessagesPage), new object [] { userMessageVM });
-				}));
+				});
+			TabPages.Add (messagesTabPage);
+			messagesTabPage.TabPageUnselected += (object s, TabPage.TabPageUnselectedEventArgs e) => {
+				ServicesBus.Instance.Events [CrossPlatform.Event.ViewModelUnboundEvent.ID].Dispatch (this, new CrossPlatform.Event.ViewModelUnboundEvent () { BoundedToPage = e.ViewContentPage }, userMessageVM);
+			};
 
 			if (viewModel.ActivityLog != null) {
 				ActivityInfoViewModel infoViewModel = new ActivityInfoViewModel (actRouteVM.Activity, viewModel.ActivityLog, false);
@@ -116,7 +121,7 @@ namespace QuizJeFit.View.Pages
 				if (tabPage == SelectedTabPage) {
 					tabPage.Unselect ();
 				}
-				object viewModel = tabPage.ViewContentPageArgs != null ? tabPage.ViewContentPageArgs [0] : null;
+				object viewModel = tabPage.ViewContentPageArgs != null ? tabPage.ViewContentPageArgs [0] : tabPage.ViewContentPage?.BindingContext;
 				if (viewModel != null) {
 					ServicesBus.Instance.Events [CrossPlatform.Event.ViewModelUnboundEvent.ID].Dispatch (this, new CrossPlatform.Event.ViewModelUnboundEvent () { BoundedToPage = tabPage.ViewContentPage }, viewModel);
 				}

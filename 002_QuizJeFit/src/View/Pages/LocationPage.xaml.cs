@@ -50,6 +50,11 @@ namespace QuizJeFit.View.Pages
 			DescriptionContent.Children.Clear();
 			DescriptionCardsView cardsView = new DescriptionCardsView(this, viewModel.Location.DescriptionCards, _orientationMode);
 			DescriptionContent.Children.Add(cardsView);
+			ResponseOption.Children.Clear();
+			if (viewModel.HasExercises && !viewModel.AllFinished)
+			{
+				ResponseOption.Children.Add(new Button { Text = "Start de opdrachten", Margin = new Thickness(12), Style = (Style)Application.Current.Resources["AppButtonStyle"], Command = viewModel.StartExercisesCmd });
+			}
 		}
 	}
 }
