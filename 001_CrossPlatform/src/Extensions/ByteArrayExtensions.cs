@@ -100,6 +100,9 @@ namespace CrossPlatform.Extensions
 						return i -1;
 					
 					seeking = HttpConstants.LFByte;
+				} else {
+					// A CR not followed by LF starts over.
+					seeking = stream [i] == HttpConstants.CRByte ? HttpConstants.LFByte : HttpConstants.CRByte;
 				}
 			}
 			return -1;

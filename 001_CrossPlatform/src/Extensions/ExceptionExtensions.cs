@@ -15,6 +15,8 @@ namespace CrossPlatform.Extensions
             LogLevel level = LogLevel.Error,
             [CallerMemberName] string caller = null)
         {
+            Logger.Instance.TraceEvent(level == LogLevel.Error ? TraceEventType.Error : level == LogLevel.Information ? TraceEventType.Information : TraceEventType.Verbose,
+                0, string.Format("{0}: {1}{2}", caller, message == null ? "" : message + ": ", exception));
         }
 
         [Obsolete("Use LogError()")]

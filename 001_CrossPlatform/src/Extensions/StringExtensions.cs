@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CrossPlatform.Logging;
 
 namespace CrossPlatform.Extensions
 {
@@ -94,6 +95,7 @@ namespace CrossPlatform.Extensions
 
 		public static void LogInfo(this string message)
 		{
+			Logger.Instance.TraceEvent(TraceEventType.Information, 0, message);
 		}
 	}
 }

@@ -595,6 +595,7 @@ namespace CrossPlatform.Network
         public void CopyFrom(CommEndpoint src)
         {
             this.AdapterId = src.AdapterId;
+            this.AuthenticationMode = src.AuthenticationMode;
             this.GetClientCertificateFromFile = src.GetClientCertificateFromFile;
             this.Header1Content = src.Header1Content;
             this.Header1Name = src.Header1Name;

@@ -214,6 +214,8 @@ namespace CrossPlatform.Services
 					{
 						_navigationPage = null;
 						_navigationPage = page2;
+						_navigationPage.Popped += OnNavigationPagePopped;
+						_navigationPage.PoppedToRoot += OnNavigationPagePoppedToRoot;
 						_app.MainPage = page2;
 					}
 				}

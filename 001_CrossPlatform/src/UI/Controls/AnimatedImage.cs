@@ -94,6 +94,9 @@ namespace CrossPlatform.UI.Controls
 
             _animation.Commit(parent, _animationName, 16, 8000, Easing.Linear, (v, c) =>
             {
+                // an aborted animation (AnimationType 0) is not restarted
+                if (c) return;
+
                 // restart animation
                 _animation = null;
 
@@ -133,6 +136,9 @@ namespace CrossPlatform.UI.Controls
 
             _animation.Commit(parent, _animationName, 16, 2000, Easing.Linear, (v, c) =>
             {
+                // an aborted animation (AnimationType 0) is not restarted
+                if (c) return;
+
                 // restart animation
                 _animation = null;
 

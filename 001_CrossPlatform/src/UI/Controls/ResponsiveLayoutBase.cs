@@ -13,6 +13,8 @@ namespace CrossPlatform.UI.Controls
 {
 	public class ResponsiveLayoutBase : Layout<View>
 	{
+		// Initialised before NumberOfColumnsProperty, which takes it as its default.
+		public static int NrOfColumns = 12;
 		public static readonly BindableProperty NumberOfColumnsProperty = BindableProperty.Create("NumberOfColumns", typeof(int), typeof(ResponsiveLayout), NrOfColumns);
 
 		public static readonly BindableProperty ColSpacingProperty = BindableProperty.Create("ColSpacing", typeof(double), typeof(ResponsiveLayout), 0.0);
@@ -26,7 +28,6 @@ namespace CrossPlatform.UI.Controls
 		public static int LMax = 970;
 		public static int XLMax = 1025;
 		public static int XXMax = int.MaxValue;
-		public static int NrOfColumns = 12;
 
 		public int NumberOfColumns
 		{
