@@ -13,20 +13,6 @@ namespace Tests
     [Collection("Device")]
     public class AccountTests
     {
-        static Page Current(AppSession s)
-        {
-            return ((NavigationPage)s.App.MainPage).CurrentPage;
-        }
-
-        // a list row shows its number on the line above its text
-        static string TapRow(AppSession s, string text)
-        {
-            var lines = s.Screen.Split('\n');
-            var i = Array.FindIndex(lines, l => l.Contains(text));
-            var row = lines.Take(i).Last(l => Regex.IsMatch(l, @"^\s*\[\d+\]"));
-            return s.Do("tap " + Regex.Match(row, @"\[(\d+)\]").Groups[1].Value);
-        }
-
         static void Register(AppSession s, string email, string password, string repeated)
         {
             s.Type("Je e-mailadres", email);
@@ -64,7 +50,7 @@ namespace Tests
             s.Tap("Sluiten");
 
             Register(s, email, "geheim12", "geheim12");
-            Assert.IsType<ActivitiesPage>(Current(s));
+            Assert.IsType<ActivitiesPage>(s.Current);
             var user = AppRepository.Instance.Model.User;
             Assert.Equal(new[] { "Anna", "Smit", email }, new[] { user.FirstName, user.LastName, user.EmailAddress });
             Assert.False(string.IsNullOrEmpty(user.UserId));
@@ -81,11 +67,11 @@ namespace Tests
 
             s.Type("Je wachtwoord", "welkom1");
             s.Tap("knop: Aanmelden");
-            Assert.IsType<ActivitiesPage>(Current(s));
+            Assert.IsType<ActivitiesPage>(s.Current);
             Assert.Equal("Tester", AppRepository.Instance.Model.User.FirstName);
 
             s = AppSession.Start(freshUser: false);
-            Assert.IsType<ActivitiesPage>(Current(s));
+            Assert.IsType<ActivitiesPage>(s.Current);
             Assert.Equal("tester.one@mail.example", AppRepository.Instance.Model.User.EmailAddress);
         }
 
@@ -118,7 +104,7 @@ namespace Tests
 
             LogIn(s, "tester.one@mail.example", "welkom1");
             s.Tap("Meer");
-            TapRow(s, "Help en feedback");
+            s.TapItem("Help en feedback");
             Assert.Contains("/Home/FAQApp", s.Screen);
             Assert.Contains("Veelgestelde vragen", s.Screen);
         }
@@ -133,17 +119,17 @@ namespace Tests
             s.Type("Je familienaam", "Jansen");
             Register(s, email, "geheim12", "geheim12");
             s.Tap("Meer");
-            TapRow(s, "Instellingen");
+            s.TapItem("Instellingen");
             s.Tap("Mijn account");
 
             s.Tap("Afmelden");
-            Assert.IsType<UnknownUserPage>(Current(s));
+            Assert.IsType<UnknownUserPage>(s.Current);
             Assert.Null(AppRepository.Instance.Model.User);
             s = AppSession.Start(freshUser: false);
-            Assert.IsType<UnknownUserPage>(Current(s));
+            Assert.IsType<UnknownUserPage>(s.Current);
             LogIn(s, email, "geheim12");
             s.Tap("Meer");
-            TapRow(s, "Instellingen");
+            s.TapItem("Instellingen");
             s.Tap("Mijn account");
             s.Tap("Account verwijderen");
             s.Tap("knop: Verwijderen");
@@ -160,7 +146,7 @@ namespace Tests
             s.Tap("knop: Verwijderen");
             s.Type("Je wachtwoord", "geheim12");
             s.Tap("Ga verder");
-            Assert.IsType<UnknownUserPage>(Current(s));
+            Assert.IsType<UnknownUserPage>(s.Current);
             Assert.Null(AppRepository.Instance.Model.User);
             LogIn(s, email, "geheim12");
             Assert.Null(AppRepository.Instance.Model.User);

@@ -16,24 +16,9 @@ namespace Tests
     [Collection("Device")]
     public class ActivityRunTests
     {
-        static Page Current(AppSession s)
-        {
-            return ((NavigationPage)s.App.MainPage).CurrentPage;
-        }
-
         static ActivityRouteViewModel Route(AppSession s)
         {
-            return (ActivityRouteViewModel)((HomeActivityTabbedPage)Current(s)).TabPages[0].ViewContentPage.BindingContext;
-        }
-
-        // a list item shows its number on a line above its text
-        static string TapItem(AppSession s, string text)
-        {
-            var lines = s.Screen.Split('\n');
-            var i = Array.FindIndex(lines, l => l.Contains(text));
-            Assert.True(i >= 0, "'" + text + "' staat niet op het scherm:\n" + s.Screen);
-            var row = lines.Take(i + 1).Last(l => Regex.IsMatch(l, @"^\s*\[\d+\]"));
-            return s.Do("tap " + Regex.Match(row, @"\[(\d+)\]").Groups[1].Value);
+            return (ActivityRouteViewModel)((HomeActivityTabbedPage)s.Current).TabPages[0].ViewContentPage.BindingContext;
         }
 
         // what the device says (sounds, map pins) while the action runs
@@ -57,42 +42,9 @@ namespace Tests
         // (individually, or as a member of the group)
         static AppSession StartCityQuiz(string group = null, bool testAccount = false)
         {
-            var s = AppSession.Start(freshUser: true);
-            if (testAccount)
-            {
-                s.Tap("Aanmelden met e-mailadres");
-                s.Type("Je e-mailadres", "tester.one@mail.example");
-                s.Type("Je wachtwoord", "welkom1");
-                s.Tap("knop: Aanmelden");
-            }
-            else
-            {
-                s.Tap("Nieuw account maken");
-                s.Type("Je voornaam", "Loper");
-                s.Type("Je familienaam", "Een");
-                s.Type("Je e-mailadres", "loper." + Guid.NewGuid().ToString("N") + "@mail.example");
-                s.Type("Je wachtwoord", "geheim12");
-                s.Type("Herhaal je wachtwoord", "geheim12");
-                s.Tap("Registreren");
-            }
-            // the first request of a test run can outlast the device's wait: the user waits, away from the route
-            for (int i = 0; i < 20 && s.Screen.Contains("(bezig...)"); i++)
-                s.Do("gps 52.2 5.3");
-            TapItem(s, "Zoek een activiteit");
-            s.Type("Stad, gemeente", "Utrecht");
-            TapItem(s, "Stadsquiz Utrecht");
-            if (s.Screen.Contains("Ga toch verder"))
-                s.Tap("Ga toch verder");
-            s.Tap("Start de activiteit");
-            if (group == null)
-                TapItem(s, "Individueel");
-            else
-            {
-                TapItem(s, "Als lid van een groep");
-                TapItem(s, group);
-                s.Tap("Doorgaan als lid van " + group);
-            }
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
+            var s = testAccount ? AppSession.LogIn("tester.one@mail.example", "welkom1") : AppSession.NewUser("Loper");
+            s.StartNear("Utrecht", "Stadsquiz Utrecht", group);
+            Assert.IsType<HomeActivityTabbedPage>(s.Current);
             // start away from the route (the GPS may still know a place of an earlier run)
             s.Do("gps 52.2 5.3");
             return s;
@@ -120,7 +72,7 @@ namespace Tests
             var route = Route(s);
             var position = route.GeoPosition;
             s.Do("back");
-            Assert.IsType<ActivitiesPage>(Current(s));
+            Assert.IsType<ActivitiesPage>(s.Current);
             s.Do("gps 52.0907 5.1214");
             Assert.Same(position, route.GeoPosition);
             Assert.False(route.LocationViewModels[0].IsWithinReach);
@@ -156,8 +108,8 @@ namespace Tests
             s.Do("tap " + Regex.Match(s.Screen.Substring(s.Screen.IndexOf("GPS simulator")), @"\[(\d+)\] schakelaar").Groups[1].Value);
             s.Do("back");
             s.Do("back");
-            TapItem(s, "Stadsquiz Utrecht");
-            TapItem(s, "Start activiteit");
+            s.TapItem("Stadsquiz Utrecht");
+            s.TapItem("Start activiteit");
             Assert.Contains("jij: 52.091800, 5.119600", s.Screen);
             // along the track, then off it
             s.Tap("knop: Down");
@@ -192,17 +144,17 @@ namespace Tests
         {
             var s = StartCityQuiz();
             Assert.Contains("[kaart] Je kan de opdrachten die bij deze plaats horen pas uitvoeren wanneer je in de omgeving bent.", Said(() => s.Tap("plaats 1:")));
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
+            Assert.IsType<HomeActivityTabbedPage>(s.Current);
 
             s.Do("gps 52.0907 5.1214");
             s.Tap("plaats 1:");
-            Assert.IsType<LocationPage>(Current(s));
+            Assert.IsType<LocationPage>(s.Current);
             Assert.Contains("== Domtoren ==", s.Screen);
             Assert.Contains("De toren werd gebouwd tussen 1321 en 1382.", s.Screen);
             Assert.Contains("/img/domtoren.png", s.Screen);
             Assert.Contains("knop: Start de opdrachten", s.Screen);
             s.Do("back");
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
+            Assert.IsType<HomeActivityTabbedPage>(s.Current);
         }
 
         [Fact]
@@ -214,12 +166,12 @@ namespace Tests
             s.Do("gps 52.0907 5.1214");
             s.Tap("plaats 1:");
             s.Tap("Start de opdrachten");
-            Assert.IsType<ExerciseTaskPage>(Current(s));
+            Assert.IsType<ExerciseTaskPage>(s.Current);
             Assert.Matches(@"Tijd:\s+00:0[12]:\d\d", s.Screen);
             s.Type("Het antwoord", "100");
             Assert.Contains("Spijtig!", s.Screen);
             s.Tap("Sluit");
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
+            Assert.IsType<HomeActivityTabbedPage>(s.Current);
 
             // multiple choice, left until its time limit is over
             Route(s).LocationViewModels[1].Location.Exercises[0].MaxResponseSeconds = 2;
@@ -229,7 +181,7 @@ namespace Tests
             Thread.Sleep(3000);
             Assert.Contains("De tijdslimiet om de vraag te beantwoorden is overschreden", Device.Program.Screenshot());
             s.Do("tap " + Regex.Match(Device.Program.Screenshot(), @"\[(\d+)\] knop: Sluiten").Groups[1].Value);
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
+            Assert.IsType<HomeActivityTabbedPage>(s.Current);
 
             // key set, answered right while the server cannot be reached: retried
             s.Do("gps 52.0929 5.1178");
@@ -257,7 +209,7 @@ namespace Tests
             s.Tap("tab: Opgaven");
             s.Do("pick " + s.Number("segmenten") + " 1");
             Assert.Contains("Rangschikking individueel", s.Screen);
-            Assert.Matches(@"Loper Een\s+100", s.Screen);
+            Assert.Matches(@"Loper Zoeker\s+100", s.Screen);
         }
 
         [Fact]
@@ -276,7 +228,7 @@ namespace Tests
             Assert.Matches(@"Domtoren\s+0", s.Screen);
             s.Do("pick " + s.Number("segmenten") + " 1");
             Assert.Contains("Rangschikking groep 'Klas 6B'", s.Screen);
-            Assert.Matches(@"Loper Een\s+50", s.Screen);
+            Assert.Matches(@"Loper Zoeker\s+50", s.Screen);
             Assert.Matches(@"Tester Twee\s+50", s.Screen);
         }
     }

@@ -23,82 +23,42 @@ namespace Tests
             return s.App.MainPage.Navigation.NavigationStack.Select(p => p.GetType().Name).ToArray();
         }
 
-        // a list item shows its number on a line above its text
-        static string TapItem(AppSession s, string text)
-        {
-            var lines = s.Screen.Split('\n');
-            var i = Array.FindIndex(lines, l => l.Contains(text));
-            Assert.True(i >= 0, "'" + text + "' staat niet op het scherm:\n" + s.Screen);
-            var row = lines.Take(i + 1).Last(l => Regex.IsMatch(l, @"^\s*\[\d+\]"));
-            return s.Do("tap " + Regex.Match(row, @"\[(\d+)\]").Groups[1].Value);
-        }
-
-        static AppSession NewUser()
-        {
-            var s = AppSession.Start(freshUser: true);
-            s.Tap("Nieuw account maken");
-            s.Type("Je voornaam", "Jan");
-            s.Type("Je familienaam", "Zoeker");
-            s.Type("Je e-mailadres", "jan." + Guid.NewGuid().ToString("N") + "@mail.example");
-            s.Type("Je wachtwoord", "geheim12");
-            s.Type("Herhaal je wachtwoord", "geheim12");
-            s.Tap("Registreren");
-            return s;
-        }
-
-        static AppSession LogIn(string email, string password)
-        {
-            var s = AppSession.Start(freshUser: true);
-            s.Tap("Aanmelden met e-mailadres");
-            s.Type("Je e-mailadres", email);
-            s.Type("Je wachtwoord", password);
-            s.Tap("knop: Aanmelden");
-            return s;
-        }
-
-        static void PickNear(AppSession s, string place, string activity)
-        {
-            TapItem(s, "Zoek een activiteit");
-            s.Type("Stad, gemeente", place);
-            TapItem(s, activity);
-        }
-
         [Fact]
         public void LandingMenuStartsUpdatesAndDeletesAfterConfirming()
         {
-            var s = NewUser();
-            PickNear(s, "Utrecht", "Stadsquiz Utrecht");
+            var s = AppSession.NewUser();
+            s.PickNear("Utrecht", "Stadsquiz Utrecht");
             s.Do("back");
             Assert.Contains("Stadsquiz Utrecht", s.Screen);
             var log = AppRepository.Instance.Model.ActivityLogs.Single();
 
             // not yet started: its info page, then individually into the tabbed page
-            TapItem(s, "Stadsquiz Utrecht");
-            TapItem(s, "Start activiteit");
+            s.TapItem("Stadsquiz Utrecht");
+            s.TapItem("Start activiteit");
             Assert.Equal(new[] { "ActivitiesPage", "ActivityInfoPage" }, Stack(s));
             s.Tap("Start de activiteit");
-            TapItem(s, "Individueel");
+            s.TapItem("Individueel");
             Assert.Equal(new[] { "ActivitiesPage", "HomeActivityTabbedPage" }, Stack(s));
             Assert.True(log.IsActivated);
             s.Do("back");
-            TapItem(s, "Stadsquiz Utrecht");
-            TapItem(s, "Start activiteit");
+            s.TapItem("Stadsquiz Utrecht");
+            s.TapItem("Start activiteit");
             Assert.Equal(new[] { "ActivitiesPage", "HomeActivityTabbedPage" }, Stack(s));
             s.Do("back");
 
             log.Activity.Name = "Oude naam";
-            TapItem(s, "Stadsquiz Utrecht");
-            TapItem(s, "Update activiteit");
+            s.TapItem("Stadsquiz Utrecht");
+            s.TapItem("Update activiteit");
             Assert.Equal("Stadsquiz Utrecht", log.Activity.Name);
 
-            TapItem(s, "Stadsquiz Utrecht");
-            TapItem(s, "Verwijderen");
+            s.TapItem("Stadsquiz Utrecht");
+            s.TapItem("Verwijderen");
             s.Tap("Annuleren");
             Assert.Single(AppRepository.Instance.Model.ActivityLogs);
             using (var requests = new Requests())
             {
-                TapItem(s, "Stadsquiz Utrecht");
-                TapItem(s, "Verwijderen");
+                s.TapItem("Stadsquiz Utrecht");
+                s.TapItem("Verwijderen");
                 s.Tap("knop: OK");
                 Assert.Empty(AppRepository.Instance.Model.ActivityLogs);
                 Assert.Contains("Je hebt nog geen activiteiten", s.Screen);
@@ -109,22 +69,22 @@ namespace Tests
         [Fact]
         public void FindByTypeGroupOrganiserSkipsOrganisersOfGroupOne()
         {
-            var s = NewUser();
-            TapItem(s, "Zoek een activiteit");
-            TapItem(s, "Activiteit met quizvragen");
+            var s = AppSession.NewUser();
+            s.TapItem("Zoek een activiteit");
+            s.TapItem("Activiteit met quizvragen");
             Assert.Contains("Openbare overheid", s.Screen);
             Assert.Contains("Onderwijs", s.Screen);
             Assert.DoesNotContain("Verenigingen", s.Screen);
 
-            TapItem(s, "Openbare overheid");
+            s.TapItem("Openbare overheid");
             Assert.IsType<SelectActivityPage>(((NavigationPage)s.App.MainPage).CurrentPage);
             Assert.Contains("Gepubliceerd door: Gemeente Utrecht.", s.Screen);
             Assert.Contains("Stadsquiz Utrecht", s.Screen);
             s.Do("back");
 
-            TapItem(s, "Onderwijs");
+            s.TapItem("Onderwijs");
             Assert.IsType<SelectOrganiserPage>(((NavigationPage)s.App.MainPage).CurrentPage);
-            TapItem(s, "Basisschool De Vonder");
+            s.TapItem("Basisschool De Vonder");
             Assert.Contains("Schoolquiz Zwolle", s.Screen);
             Assert.DoesNotContain("Stadsquiz Utrecht", s.Screen);
 
@@ -140,8 +100,8 @@ namespace Tests
         [Fact]
         public void FindWithinRegionOfPlaceOnTypeAndGroupPage()
         {
-            var s = NewUser();
-            TapItem(s, "Zoek een activiteit");
+            var s = AppSession.NewUser();
+            s.TapItem("Zoek een activiteit");
             s.Type("Stad, gemeente", "Utrecht");
             var found = new[] { "Wandeling langs de Oudegracht", "Stadsquiz Utrecht", "Fietstocht naar Amelisweerd", "GPX-route Utrechtse Heuvelrug" };
             Assert.Equal(found, found.OrderBy(name => s.Screen.IndexOf(name)));
@@ -151,7 +111,7 @@ namespace Tests
             Assert.Contains("Er zijn geen activiteiten gevonden in de omgeving (+/- 25 km) van Atlantis!", s.Screen);
             s.Tap("Sluiten");
 
-            TapItem(s, "Wandelroute met beschrijvingen");
+            s.TapItem("Wandelroute met beschrijvingen");
             s.Type("Stad, gemeente", "Zwolle");
             Assert.Contains("Er zijn geen activiteiten gevonden in de omgeving (+/- 25 km) van Zwolle!", s.Screen);
             s.Tap("Sluiten");
@@ -164,23 +124,23 @@ namespace Tests
         [Fact]
         public void PickWarnsWhenDoneBeforeAndReplacesSearchPages()
         {
-            var s = LogIn("tester.two@mail.example", "welkom2");
-            TapItem(s, "Zoek een activiteit");
-            TapItem(s, "Activiteit met quizvragen");
-            TapItem(s, "Openbare overheid");
-            TapItem(s, "Stadsquiz Utrecht");
+            var s = AppSession.LogIn("tester.two@mail.example", "welkom2");
+            s.TapItem("Zoek een activiteit");
+            s.TapItem("Activiteit met quizvragen");
+            s.TapItem("Openbare overheid");
+            s.TapItem("Stadsquiz Utrecht");
             Assert.Contains("Je hebt deze activiteit vroeger al eens gedaan", s.Screen);
             s.Tap("Annuleer");
             Assert.Empty(AppRepository.Instance.Model.ActivityLogs);
             Assert.IsType<SelectActivityPage>(((NavigationPage)s.App.MainPage).CurrentPage);
 
-            TapItem(s, "Stadsquiz Utrecht");
+            s.TapItem("Stadsquiz Utrecht");
             s.Tap("Ga toch verder");
             Assert.Equal(new[] { "ActivitiesPage", "ActivityInfoPage" }, Stack(s));
             Assert.True(AppRepository.Instance.Model.ActivityLogs.Single().TotalScore > 0);
 
             s.Do("back");
-            PickNear(s, "Doorn", "GPX-route Utrechtse Heuvelrug");
+            s.PickNear("Doorn", "GPX-route Utrechtse Heuvelrug");
             Assert.Equal(new[] { "ActivitiesPage", "GPXRoutePage" }, Stack(s));
             Assert.Equal(2, AppRepository.Instance.Model.ActivityLogs.Count);
         }
@@ -188,13 +148,13 @@ namespace Tests
         [Fact]
         public async Task InfoPageJoinsGroupAfterRefusingEmptyAndExistingNames()
         {
-            var s = NewUser();
-            PickNear(s, "Utrecht", "Stadsquiz Utrecht");
+            var s = AppSession.NewUser();
+            s.PickNear("Utrecht", "Stadsquiz Utrecht");
             Assert.Contains("Loop van de Domtoren naar de Neude", s.Screen);
             Assert.Contains("/img/stadsquiz.png", s.Screen);
             Assert.Contains("puzzle.png", s.Screen);
             s.Tap("Start de activiteit");
-            TapItem(s, "Als lid van een groep");
+            s.TapItem("Als lid van een groep");
             Assert.Contains("Klas 6B", s.Screen);
             Assert.Contains("Team Oranje", s.Screen);
 
@@ -220,7 +180,7 @@ namespace Tests
             s.Tap("Vernieuwen");
             Assert.Contains(other, s.Screen);
 
-            TapItem(s, "Klas 6B");
+            s.TapItem("Klas 6B");
             s.Tap("Doorgaan als lid van Klas 6B");
             Assert.Equal(new[] { "ActivitiesPage", "HomeActivityTabbedPage" }, Stack(s));
             ActivityLog log = AppRepository.Instance.Model.ActivityLogs.Single();

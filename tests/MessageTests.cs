@@ -14,47 +14,6 @@ namespace Tests
     [Collection("Device")]
     public class MessageTests
     {
-        static Page Current(AppSession s)
-        {
-            return ((NavigationPage)s.App.MainPage).CurrentPage;
-        }
-
-        // a list item or picture shows its number on a line above its text
-        static string TapItem(AppSession s, string text)
-        {
-            var lines = s.Screen.Split('\n');
-            var i = Array.FindIndex(lines, l => l.Contains(text));
-            Assert.True(i >= 0, "'" + text + "' staat niet op het scherm:\n" + s.Screen);
-            var row = lines.Take(i + 1).Last(l => Regex.IsMatch(l, @"^\s*\[\d+\]"));
-            return s.Do("tap " + Regex.Match(row, @"\[(\d+)\]").Groups[1].Value);
-        }
-
-        // a new user picks an activity near Utrecht
-        static AppSession NewUserPicks(string activity)
-        {
-            var s = AppSession.Start(freshUser: true);
-            s.Tap("Nieuw account maken");
-            s.Type("Je voornaam", "Bram");
-            s.Type("Je familienaam", "Schrijver");
-            s.Type("Je e-mailadres", "bram." + Guid.NewGuid().ToString("N") + "@mail.example");
-            s.Type("Je wachtwoord", "geheim12");
-            s.Type("Herhaal je wachtwoord", "geheim12");
-            s.Tap("Registreren");
-            TapItem(s, "Zoek een activiteit");
-            s.Type("Stad, gemeente", "Utrecht");
-            TapItem(s, activity);
-            return s;
-        }
-
-        static AppSession StartCityQuiz()
-        {
-            var s = NewUserPicks("Stadsquiz Utrecht");
-            s.Tap("Start de activiteit");
-            TapItem(s, "Individueel");
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
-            return s;
-        }
-
         static string Picture(byte red, byte green, byte blue)
         {
             var path = Path.Combine(Path.GetTempPath(), "foto-" + Guid.NewGuid().ToString("N") + ".bmp");
@@ -75,17 +34,19 @@ namespace Tests
         [Fact]
         public void MessagesShowAuthorTextAndTimeOrTheNoMessagesText()
         {
-            var s = StartCityQuiz();
+            var s = AppSession.NewUser("Bram");
+            s.StartNear("Utrecht", "Stadsquiz Utrecht");
             s.Tap("tab: Berichten");
             var screen = s.Screen.Replace("\r", "");
             Assert.Contains("Tester Twee\n2026-12-01 14:03:00\nMooi uitzicht vanaf de Dom!", screen);
             Assert.DoesNotContain("Er zijn nog geen berichten", screen);
 
             // the route page of a GPX route without messages
-            s = NewUserPicks("GPX-route Utrechtse Heuvelrug");
-            Assert.IsType<GPXRoutePage>(Current(s));
+            s = AppSession.NewUser("Bram");
+            s.PickNear("Utrecht", "GPX-route Utrechtse Heuvelrug");
+            Assert.IsType<GPXRoutePage>(s.Current);
             s.Tap("menu: Berichten");
-            Assert.IsType<UserMessagesPage>(Current(s));
+            Assert.IsType<UserMessagesPage>(s.Current);
             Assert.Contains("Er zijn nog geen berichten voor deze activiteit.", s.Screen);
         }
 
@@ -93,37 +54,38 @@ namespace Tests
         public async Task SendMessageWithTwoOfThreePicturesReloadsListAndOpensPicture()
         {
             string red = Picture(255, 0, 0), green = Picture(0, 255, 0), blue = Picture(0, 0, 255);
-            var s = StartCityQuiz();
+            var s = AppSession.NewUser("Bram");
+            s.StartNear("Utrecht", "Stadsquiz Utrecht");
             s.Do("gps 52.0918 5.1196");
             s.Tap("tab: Berichten");
             s.Tap("Nieuw bericht");
-            Assert.IsType<SendMessagePage>(Current(s));
+            Assert.IsType<SendMessagePage>(s.Current);
             Assert.Contains("52.0918/5.1196", s.Screen);
             Assert.Matches(@"\n\d{1,2}:\d\d\r?\n", s.Screen);
 
             var text = "Groeten van de brug " + Guid.NewGuid().ToString("N").Substring(0, 6);
             s.Type("Je bericht", text);
             s.Do("photo " + red);
-            TapItem(s, "add_photo.png");
+            s.TapItem("add_photo.png");
             s.Do("photo " + green);
-            TapItem(s, "add_photo.png");
+            s.TapItem("add_photo.png");
             Assert.Equal(2, Regex.Matches(s.Screen, @"\[afbeelding\]").Count);
             Assert.DoesNotContain("add_photo.png", s.Screen);
 
             // the first picture's menu removes it; the add tile comes back
-            TapItem(s, "[afbeelding]");
-            TapItem(s, "Verwijderen");
+            s.TapItem("[afbeelding]");
+            s.TapItem("Verwijderen");
             Assert.Single(Regex.Matches(s.Screen, @"\[afbeelding\]"));
             s.Do("photo " + blue);
-            TapItem(s, "add_photo.png");
+            s.TapItem("add_photo.png");
             Assert.DoesNotContain("add_photo.png", s.Screen);
 
             s.Tap("Verzenden");
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
+            Assert.IsType<HomeActivityTabbedPage>(s.Current);
             var lines = s.Screen.Split('\n').Select(l => l.Trim()).ToArray();
             var i = Array.IndexOf(lines, text);
             Assert.True(i > 1, s.Screen);
-            Assert.Equal("Bram Schrijver", lines[i - 2]);
+            Assert.Equal("Bram Zoeker", lines[i - 2]);
             var urls = lines.Skip(i + 1).TakeWhile(l => !l.StartsWith("Tester")).Select(l => Regex.Match(l, @"afbeelding: \[(http.*/pictures/.*)\]")).Where(m => m.Success).Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(2, urls.Length);
             using (var http = new HttpClient())
@@ -132,8 +94,8 @@ namespace Tests
                 Assert.Equal(File.ReadAllBytes(blue), await http.GetByteArrayAsync(urls[1]));
             }
 
-            TapItem(s, urls[0]);
-            Assert.IsType<ShowImagePage>(Current(s));
+            s.TapItem(urls[0]);
+            Assert.IsType<ShowImagePage>(s.Current);
             Assert.Contains("Foto", s.Screen);
             Assert.Contains(urls[0], s.Screen);
         }

@@ -18,21 +18,6 @@ namespace Tests
         const string OnTrack = "'On-track' segmenten tonen";
         const string Simulator = "GPS simulator gebruiken";
 
-        static Page Current(AppSession s)
-        {
-            return ((NavigationPage)s.App.MainPage).CurrentPage;
-        }
-
-        // a list item shows its number on a line above its text
-        static string TapItem(AppSession s, string text)
-        {
-            var lines = s.Screen.Split('\n');
-            var i = Array.FindIndex(lines, l => l.Contains(text));
-            Assert.True(i >= 0, "'" + text + "' staat niet op het scherm:\n" + s.Screen);
-            var row = lines.Take(i + 1).Last(l => Regex.IsMatch(l, @"^\s*\[\d+\]"));
-            return s.Do("tap " + Regex.Match(row, @"\[(\d+)\]").Groups[1].Value);
-        }
-
         // the switch on the first line below its label
         static Match Switch(AppSession s, string label)
         {
@@ -42,34 +27,12 @@ namespace Tests
             return lines.Skip(i).Select(l => Regex.Match(l, @"\[(\d+)\] schakelaar: (\w+)")).First(m => m.Success);
         }
 
-        static AppSession LogIn(string email, string password)
-        {
-            var s = AppSession.Start(freshUser: true);
-            s.Tap("Aanmelden met e-mailadres");
-            s.Type("Je e-mailadres", email);
-            s.Type("Je wachtwoord", password);
-            s.Tap("knop: Aanmelden");
-            return s;
-        }
-
-        static void StartCityQuiz(AppSession s)
-        {
-            TapItem(s, "Zoek een activiteit");
-            s.Type("Stad, gemeente", "Utrecht");
-            TapItem(s, "Stadsquiz Utrecht");
-            if (s.Screen.Contains("Ga toch verder"))
-                s.Tap("Ga toch verder");
-            s.Tap("Start de activiteit");
-            TapItem(s, "Individueel");
-            Assert.IsType<HomeActivityTabbedPage>(Current(s));
-        }
-
         [Fact]
         public void SettingsChangeBehaviourAndAreKeptAfterRestart()
         {
-            var s = LogIn("tester.one@mail.example", "welkom1");
+            var s = AppSession.LogIn("tester.one@mail.example", "welkom1");
             s.Tap("menu: Meer");
-            TapItem(s, "Instellingen");
+            s.TapItem("Instellingen");
             Assert.Contains("Tester Een (tester.one@mail.example)", s.Screen);
             Assert.Equal(new[] { "aan", "uit", "uit", "uit" }, new[] { CircleAlert, OffTrack, OnTrack, Simulator }.Select(l => Switch(s, l).Groups[2].Value));
             foreach (var label in new[] { CircleAlert, OffTrack, OnTrack, Simulator })
@@ -77,11 +40,11 @@ namespace Tests
             s.Do("pick " + s.Number("keuzelijst GPS interval") + " 4");
             Assert.Contains("Er wordt geen waarschuwingsgeluid gegeven", s.Screen);
             s.Tap("Mijn account");
-            Assert.IsType<MePage>(Current(s));
+            Assert.IsType<MePage>(s.Current);
 
             s = AppSession.Start(freshUser: false);
             s.Tap("menu: Meer");
-            TapItem(s, "Instellingen");
+            s.TapItem("Instellingen");
             Assert.Equal(new[] { "uit", "aan", "aan", "aan" }, new[] { CircleAlert, OffTrack, OnTrack, Simulator }.Select(l => Switch(s, l).Groups[2].Value));
             Assert.Contains("keuzelijst GPS interval: 3 sec.", s.Screen);
             Assert.Equal(4, AppRepository.Instance.Model.GeoLocatorSetting);
@@ -94,7 +57,7 @@ namespace Tests
             Console.SetOut(sounds);
             try
             {
-                StartCityQuiz(s);
+                s.StartNear("Utrecht", "Stadsquiz Utrecht");
             }
             finally
             {
@@ -109,34 +72,34 @@ namespace Tests
         [Fact]
         public void MorePagesOpenEachPageFromLandingAndGpxRoutePage()
         {
-            var s = LogIn("tester.one@mail.example", "welkom1");
+            var s = AppSession.LogIn("tester.one@mail.example", "welkom1");
             s.Tap("menu: Meer");
-            Assert.IsType<MorePage>(Current(s));
+            Assert.IsType<MorePage>(s.Current);
             var pages = new[] { ("Gebruiksvoorwaarden", "Home/TermsOfUseApp"), ("Privacybeleid", "Home/PrivacyStatementApp"), ("Instellingen", "Mijn account"), ("Help en feedback", "Home/FAQApp"), ("Log", "GeoLocation errors") };
             foreach (var (item, shows) in pages)
             {
-                TapItem(s, item);
+                s.TapItem(item);
                 Assert.Contains(shows, s.Screen);
                 s.Do("back");
-                Assert.IsType<MorePage>(Current(s));
+                Assert.IsType<MorePage>(s.Current);
             }
 
             s.Do("back");
-            TapItem(s, "Zoek een activiteit");
+            s.TapItem("Zoek een activiteit");
             s.Type("Stad, gemeente", "Utrecht");
-            TapItem(s, "GPX-route Utrechtse Heuvelrug");
-            Assert.IsType<GPXRoutePage>(Current(s));
+            s.TapItem("GPX-route Utrechtse Heuvelrug");
+            Assert.IsType<GPXRoutePage>(s.Current);
             s.Tap("menu: Meer");
-            Assert.IsType<MorePage>(Current(s));
-            TapItem(s, "Instellingen");
-            Assert.IsType<SettingsPage>(Current(s));
+            Assert.IsType<MorePage>(s.Current);
+            s.TapItem("Instellingen");
+            Assert.IsType<SettingsPage>(s.Current);
         }
 
         [Fact]
         public void LogTabOnlyForTestAccountsCountsInaccurateGpsPositions()
         {
-            var s = LogIn("tester.one@mail.example", "welkom1");
-            StartCityQuiz(s);
+            var s = AppSession.LogIn("tester.one@mail.example", "welkom1");
+            s.StartNear("Utrecht", "Stadsquiz Utrecht");
             var log = AppLog.Instance.ViewModel;
             Func<int[]> counts = () => new[] { log.GeoLocationInaccurate50To100Count, log.GeoLocationInaccurate100To200Count, log.GeoLocationInaccurateHighCount };
             var before = counts();
@@ -167,11 +130,11 @@ namespace Tests
             s.Tap("menu: Meer");
             Assert.Contains("Instellingen", s.Screen);
             Assert.DoesNotContain("Log", s.Screen);
-            TapItem(s, "Instellingen");
+            s.TapItem("Instellingen");
             Assert.DoesNotContain(Simulator, s.Screen);
             s.Do("back");
             s.Do("back");
-            StartCityQuiz(s);
+            s.StartNear("Utrecht", "Stadsquiz Utrecht");
             s.Tap("tab: Meer");
             Assert.DoesNotContain("Log", s.Screen);
         }

@@ -1,45 +1,38 @@
 /*
  * Device stand-in for the phone/platform project: counts the HTTP requests under way in this
- * process, so that the device shows the screen only once the app has its answers.
+ * process, from their start until their answer is read, so that the device shows the screen only
+ * once the app has its answers.
  */
-using System;
-using System.Collections.Generic;
-using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Threading;
 
 namespace Device
 {
-    public class HttpActivity : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    public class HttpActivity : EventListener
     {
         private static int _inFlight;
+        private static HttpActivity _listener;
 
         public static int InFlight => _inFlight;
 
         public static void Listen()
         {
-            DiagnosticListener.AllListeners.Subscribe(new HttpActivity());
+            if (_listener == null)
+                _listener = new HttpActivity();
         }
 
-        public void OnNext(DiagnosticListener listener)
+        protected override void OnEventSourceCreated(EventSource source)
         {
-            if (listener.Name == "HttpHandlerDiagnosticListener")
-                listener.Subscribe(this);
+            if (source.Name == "System.Net.Http")
+                EnableEvents(source, EventLevel.Informational);
         }
 
-        public void OnNext(KeyValuePair<string, object> value)
+        protected override void OnEventWritten(EventWrittenEventArgs e)
         {
-            if (value.Key == "System.Net.Http.HttpRequestOut.Start")
+            if (e.EventName == "RequestStart")
                 Interlocked.Increment(ref _inFlight);
-            else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
+            else if (e.EventName == "RequestStop")
                 Interlocked.Decrement(ref _inFlight);
-        }
-
-        public void OnCompleted()
-        {
-        }
-
-        public void OnError(Exception error)
-        {
         }
     }
 }
