@@ -21,14 +21,6 @@ namespace Tests
             s.Tap("Registreren");
         }
 
-        static void LogIn(AppSession s, string email, string password)
-        {
-            s.Tap("Aanmelden met e-mailadres");
-            s.Type("Je e-mailadres", email);
-            s.Type("Je wachtwoord", password);
-            s.Tap("knop: Aanmelden");
-        }
-
         [Fact]
         public void RegisterWithEmailShowsEachRefusalThenOpensLandingPage()
         {
@@ -60,7 +52,7 @@ namespace Tests
         public void LogInWithEmailRefusesWrongPasswordThenKeepsUserOverRestart()
         {
             var s = AppSession.Start(freshUser: true);
-            LogIn(s, "tester.one@mail.example", "welkom2");
+            s.LogInWithEmail("tester.one@mail.example", "welkom2");
             Assert.Contains("Het opgegeven e-mailadres of wachtwoord is niet juist.", s.Screen);
             Assert.Null(AppRepository.Instance.Model.User);
             s.Tap("Sluiten");
@@ -102,7 +94,7 @@ namespace Tests
             Assert.Contains("Privacyverklaring", s.Screen);
             s.Do("back");
 
-            LogIn(s, "tester.one@mail.example", "welkom1");
+            s.LogInWithEmail("tester.one@mail.example", "welkom1");
             s.Tap("Meer");
             s.TapItem("Help en feedback");
             Assert.Contains("/Home/FAQApp", s.Screen);
@@ -127,7 +119,7 @@ namespace Tests
             Assert.Null(AppRepository.Instance.Model.User);
             s = AppSession.Start(freshUser: false);
             Assert.IsType<UnknownUserPage>(s.Current);
-            LogIn(s, email, "geheim12");
+            s.LogInWithEmail(email, "geheim12");
             s.Tap("Meer");
             s.TapItem("Instellingen");
             s.Tap("Mijn account");
@@ -148,7 +140,7 @@ namespace Tests
             s.Tap("Ga verder");
             Assert.IsType<UnknownUserPage>(s.Current);
             Assert.Null(AppRepository.Instance.Model.User);
-            LogIn(s, email, "geheim12");
+            s.LogInWithEmail(email, "geheim12");
             Assert.Null(AppRepository.Instance.Model.User);
         }
     }

@@ -89,11 +89,19 @@ namespace Tests
         public static AppSession LogIn(string email, string password)
         {
             var s = Start(freshUser: true);
-            s.Tap("Aanmelden met e-mailadres");
-            s.Type("Je e-mailadres", email);
-            s.Type("Je wachtwoord", password);
-            s.Tap("knop: Aanmelden");
+            s.LogInWithEmail(email, password);
             return s;
+        }
+
+        /// <summary>
+        /// From the welcome page: log in with e-mail.
+        /// </summary>
+        public void LogInWithEmail(string email, string password)
+        {
+            Tap("Aanmelden met e-mailadres");
+            Type("Je e-mailadres", email);
+            Type("Je wachtwoord", password);
+            Tap("knop: Aanmelden");
         }
 
         /// <summary>
