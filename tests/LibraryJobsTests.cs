@@ -216,7 +216,9 @@ namespace Tests
 
         static readonly Dictionary<string, string[]> Tree = new Dictionary<string, string[]>
         {
-            ["A"] = new[] { "B" }, ["B"] = new[] { "C" }, ["C"] = new string[0], ["D"] = new string[0], ["A2"] = new[] { "B" }
+            ["A"] = new[] { "B" }, ["B"] = new[] { "C" }, ["C"] = new string[0], ["D"] = new string[0], ["A2"] = new[] { "B" },
+            ["Quiz"] = new[] { "Ronde1", "Ronde2" }, ["Ronde1"] = new[] { "V1a", "V1b" }, ["Ronde2"] = new[] { "V2a" },
+            ["V1a"] = new string[0], ["V1b"] = new string[0], ["V2a"] = new string[0]
         };
 
         static TreeViewItemsSource TreeSource()
@@ -307,6 +309,17 @@ namespace Tests
             });
             Assert.Equal(new[] { "P", "A2", "B", "C" }, source.Items.Select(e => e.Item));
             Assert.Equal(new[] { 0, 0, 1, 2 }, source.Items.Select(e => e.Depth));
+
+            var nested = TreeSource();
+            nested.Add("Quiz", 2);
+            Assert.Equal(new[] { "Quiz", "Ronde1", "V1a", "V1b", "Ronde2", "V2a" }, nested.Items.Select(e => e.Item));
+            var menu = TreeSource();
+            menu.Add("Menu");
+            menu.Add("A", ancestorItem: "Menu");
+            menu.Add("A1", ancestorItem: "A");
+            menu.Add("A2", ancestorItem: "A");
+            menu.Add("B", ancestorItem: "Menu");
+            Assert.Equal(new[] { "Menu", "A", "A1", "A2", "B" }, menu.Items.Select(e => e.Item));
         }
 
         // 3. Layouts
@@ -826,6 +839,9 @@ namespace Tests
             Assert.Equal(CommMessageContentType.Xml, HTTPCommMessage.MediaTypeToCommMessageContentType("application/xhtml+xml", out _));
             Assert.Equal(CommMessageContentType.Multipart, HTTPCommMessage.MediaTypeToCommMessageContentType("multipart/form-data; boundary=x", out sub));
             Assert.Equal("form-data", sub);
+            Assert.Equal(CommMessageContentType.Json, HTTPCommMessage.MediaTypeToCommMessageContentType("application/json; charset=utf-8", out sub));
+            Assert.Equal("json", sub);
+            Assert.Equal(CommMessageContentType.Html, HTTPCommMessage.MediaTypeToCommMessageContentType("text/html;charset=UTF-8", out _));
             Assert.Equal(CommMessageContentType.Binary, HTTPCommMessage.MediaTypeToCommMessageContentType("onbekend", out _));
 
             Assert.Equal(new[] { new KV("a", "1"), new KV("b", ""), new KV("c", "x y") }, HTTPCommMessage.DecodeUrlEncodedAttributeValuePairsString("a=1&b&c=x%20y"));

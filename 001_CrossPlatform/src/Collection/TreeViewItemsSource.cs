@@ -49,9 +49,8 @@ namespace CrossPlatform.Collection
                     return;
                 }
 
-                // Only direct children are counted: an ancestor at index 3 with 2 children puts
-                // the new entry at index 6.
-                index = _items.IndexOf(ancestorVM) + ancestorVM.Children.Count + 1;
+                // The new entry goes after the last row of the ancestor's subtree.
+                index = EndOfSubtree(ancestorVM);
             }
 
             Insert(index, item, nrofChildren, showChildrenState, ancestorVM);
@@ -129,13 +128,23 @@ namespace CrossPlatform.Collection
                 int childShowChildrenState;
                 var childItem = GetItemHandler(item, i, out childNrofChildren, out childShowChildrenState);
 
-                // With the entry at index 5, children 0, 1 and 2 are inserted at 6, 7 and 8.
-                index++;
+                // Each child goes after the rows of the children before it and their own children.
+                index = EndOfSubtree(vm);
 
                 Insert(index, childItem, childNrofChildren, childShowChildrenState, vm);
             }
 
             return vm;
+        }
+
+        private int EndOfSubtree(CrossPlatform.ViewModel.TreeViewItemViewModel vm)
+        {
+            var index = _items.IndexOf(vm) + 1;
+            while (index < _items.Count && _items[index].Depth > vm.Depth)
+            {
+                index++;
+            }
+            return index;
         }
     }
 }

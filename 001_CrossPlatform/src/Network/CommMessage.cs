@@ -90,9 +90,9 @@ namespace CrossPlatform.Network
 						if (separatorPosn + 1 < mediaTypeStr.Length)
 						{
                             string rhs = mediaTypeStr.Substring(separatorPosn + 1);
-							// Keeps the subtype up to the first space, e.g. "application/json"
+							// Keeps the subtype up to the first ';', e.g. "application/json; charset=utf-8"
 							// gives "json" and Json.
-							subTypeStr = rhs.Split(' ')[0];
+							subTypeStr = rhs.Split(';')[0];
 							switch (subTypeStr)
 							{
 								case "x-www-form-urlencoded":
@@ -122,7 +122,7 @@ namespace CrossPlatform.Network
 						if (separatorPosn + 1 < mediaTypeStr.Length)
 						{
                             string rhs = mediaTypeStr.Substring(separatorPosn + 1);
-							subTypeStr = rhs.Split(' ')[0];
+							subTypeStr = rhs.Split(';')[0];
 							switch (subTypeStr)
 							{
 								case "xml":

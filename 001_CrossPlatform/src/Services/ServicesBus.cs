@@ -136,12 +136,12 @@ namespace CrossPlatform.Services
 				return mMaxEvents;
 			}
 			// Replaces every slot with a new, empty ServiceBusEvent, so all existing subscriptions
-			// are dropped.
+			// are dropped. IDs run from 1 to MaxEvents, so slot 0 stays unused.
 			set
 			{
 				mMaxEvents = value;
-				Events = new ServiceBusEvent[mMaxEvents]; 
-				for(int i = 0; i < mMaxEvents; i++)
+				Events = new ServiceBusEvent[mMaxEvents + 1]; 
+				for(int i = 0; i <= mMaxEvents; i++)
 				Events[i] = new ServiceBusEvent();
 			}
 		}
