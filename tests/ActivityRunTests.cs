@@ -183,20 +183,28 @@ namespace Tests
             s.Do("tap " + Regex.Match(Device.Program.Screenshot(), @"\[(\d+)\] knop: Sluiten").Groups[1].Value);
             Assert.IsType<HomeActivityTabbedPage>(s.Current);
 
-            // key set, answered right while the server cannot be reached: retried
+            // key set with a time limit under ten seconds, answered right while the server cannot be reached,
+            // then answers with an error status: retried
+            Route(s).LocationViewModels[2].Location.Exercises[0].MaxResponseSeconds = 9;
             s.Do("gps 52.0929 5.1178");
             s.Tap("plaats 3:");
             s.Tap("Start de opdrachten");
+            var task = (ExerciseTaskViewModel)s.Current.BindingContext;
             foreach (var key in "RIJN")
                 s.Tap("knop: " + key);
             string server = ApiClient.ApiUrl;
             ApiClient.ApiUrl = "http://127.0.0.1:9";
+            string points;
             try
             {
                 s.Tap("Beantwoorden");
                 Assert.Contains("Correct!", s.Screen);
-                Assert.Matches(@"Totale score:\s+100", s.Screen);
+                points = (100 - 10 * (task.ResponseSeconds * 10 / 9)).ToString();
+                Assert.Matches(@"Totale score:\s+" + points, s.Screen);
                 s.Tap("Sluit");
+                Assert.Contains("De score kon niet ingestuurd worden", s.Screen);
+                ApiClient.ApiUrl = server + "/bestaat-niet";
+                s.Tap("Opnieuw proberen");
                 Assert.Contains("De score kon niet ingestuurd worden", s.Screen);
             }
             finally
@@ -204,12 +212,12 @@ namespace Tests
                 ApiClient.ApiUrl = server;
             }
             s.Tap("Opnieuw proberen");
-            Assert.Matches(@"Je eindscore is:\s+100", s.Screen);
+            Assert.Matches(@"Je eindscore is:\s+" + points, s.Screen);
 
             s.Tap("tab: Opgaven");
             s.Do("pick " + s.Number("segmenten") + " 1");
             Assert.Contains("Rangschikking individueel", s.Screen);
-            Assert.Matches(@"Loper Zoeker\s+100", s.Screen);
+            Assert.Matches(@"Loper Zoeker\s+" + points, s.Screen);
         }
 
         [Fact]

@@ -66,9 +66,9 @@ namespace Server
                     return backend.Answer(c, () => handler(k => form[k].ToString()));
                 });
 
-            Get("/Account/RegisterFromApp", backend.Register);
-            Get("/Account/LoginFromApp", backend.Login);
-            Get("/Account/DeRegisterFromApp", backend.DeRegister);
+            Post("/Account/RegisterFromApp", backend.Register);
+            Post("/Account/LoginFromApp", backend.Login);
+            Post("/Account/DeRegisterFromApp", backend.DeRegister);
             Get("/ApiActivity/OrganisationGroups", backend.OrganisationGroups);
             Get("/ApiActivity/Organisers", backend.Organisers);
             Get("/ApiActivity/Activities", backend.Activities);

@@ -116,7 +116,7 @@ namespace quizjefit.Helpers
 
             // lon transformed |
             double lonTransformed = Math.Atan2(Math.Sin(tc) * Math.Sin(d) * Math.Cos(lat), Math.Cos(d) - Math.Sin(lat) * Math.Sin(latTransformed));
-            double finalLon = (lon + lonTransformed + Math.PI) % (2.0 * Math.PI) - Math.PI;
+            double finalLon = (lon + lonTransformed + 3 * Math.PI) % (2.0 * Math.PI) - Math.PI;
 
 
             // convert back to DEG from RAD

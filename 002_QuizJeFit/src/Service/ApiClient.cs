@@ -31,9 +31,7 @@ namespace QuizJeFit.Service
                     {
                         if (sInstance == null)
                         {
-                            sInstance = new ApiClient();
-                            sInstance._client = new HttpClient();
-                            sInstance._client.Timeout = TimeSpan.FromSeconds(20);
+                            sInstance = new ApiClient { _client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) } };
                         }
                     }
                 }
@@ -90,7 +88,7 @@ namespace QuizJeFit.Service
                     string urlStr = String.Format("{0}/{1}?token={2}", ApiUrl, pathStr, token);
                     HttpResponseMessage response = await _client.PostAsync(new Uri(urlStr), content);
                     var jsonStr = await response.Content.ReadAsStringAsync();
-                    if (jsonStr != null)
+                    if (response.IsSuccessStatusCode)
                     {
                         result.IsOK = true;
                         result.JsonResult = jsonStr;
@@ -139,7 +137,7 @@ namespace QuizJeFit.Service
                     string urlStr = String.Format("{0}/{1}?token={2}", ApiUrl, pathStr, token);
                     HttpResponseMessage response = await _client.PostAsync(new Uri(urlStr), content);
                     var jsonStr = await response.Content.ReadAsStringAsync();
-                    if (jsonStr != null)
+                    if (response.IsSuccessStatusCode)
                     {
                         result.IsOK = true;
                         result.JsonResult = jsonStr;

@@ -53,7 +53,7 @@ namespace QuizJeFit.Service
         {
             get
             {
-                return _model.User.EmailAddress.Equals("tester.one@mail.example") || _model.User.EmailAddress.Equals("tester.two@mail.example");
+                return Model.User?.EmailAddress == "tester.one@mail.example" || Model.User?.EmailAddress == "tester.two@mail.example";
             }
         }
 

@@ -15,12 +15,12 @@ namespace QuizJeFit.Service
         #region Public methods
         public static async Task<ApiRegisterUserResponse> RegisterUserAsync(string emailAddress, string password, string firstName, string lastName)
         {
-            String responseStr = await ApiClient.Instance.GetStringAsync(
+            String responseStr = (await ApiClient.Instance.PostAsync(
                 "Account/RegisterFromApp",
                 new KeyValuePair<String, String>("emailAddress", emailAddress),
                 new KeyValuePair<String, String>("password", password),
                 new KeyValuePair<String, String>("firstName", firstName),
-                new KeyValuePair<String, String>("lastName", lastName));
+                new KeyValuePair<String, String>("lastName", lastName))).JsonResult;
 
             if (responseStr != null)
             {
@@ -50,14 +50,14 @@ namespace QuizJeFit.Service
 
         public static async Task<ApiLoginUserResponse> LoginUserAsync(User.UserAccountType accountType, string emailAddress, string password, string firstName, string lastName, string extUserId)
         {
-            String responseStr = await ApiClient.Instance.GetStringAsync(
+            String responseStr = (await ApiClient.Instance.PostAsync(
                 "Account/LoginFromApp",
                 new KeyValuePair<String, String>("accountType", accountType.ToString()),
                 new KeyValuePair<String, String>("emailAddress", emailAddress),
                 new KeyValuePair<String, String>("password", password),
                 new KeyValuePair<String, String>("firstName", firstName),
                 new KeyValuePair<String, String>("lastName", lastName),
-                new KeyValuePair<String, String>("extUserId", extUserId));
+                new KeyValuePair<String, String>("extUserId", extUserId))).JsonResult;
 
             if (responseStr != null)
             {
@@ -87,7 +87,7 @@ namespace QuizJeFit.Service
 
         public static async Task<ApiLoginUserResponse> LoginFacebookUserAsync(string userName, string emailAddress, string facebookUserId)
         {
-            var names = userName.Split(new []{' '});
+            var names = userName.Split(new []{' '}, 2);
             var firstName = names.Length > 0 ? names[0] : "?";
             var lastName = names.Length > 1 ? names[1] : "";
             return await LoginUserAsync(User.UserAccountType.FacebookAccount, emailAddress, null, firstName, lastName, facebookUserId);
@@ -95,11 +95,11 @@ namespace QuizJeFit.Service
 
         public static async Task<DeRegisterUserResponse> DeRegisterUserAsync(User.UserAccountType accountType, string userId, string password)
         {
-            String responseStr = await ApiClient.Instance.GetStringAsync(
+            String responseStr = (await ApiClient.Instance.PostAsync(
                 "Account/DeRegisterFromApp",
                 new KeyValuePair<String, String>("accountType", accountType.ToString()),
                 new KeyValuePair<String, String>("userId", userId),
-                new KeyValuePair<String, String>("password", password));
+                new KeyValuePair<String, String>("password", password))).JsonResult;
 
             if (responseStr != null)
             {

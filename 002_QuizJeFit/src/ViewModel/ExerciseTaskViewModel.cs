@@ -137,14 +137,13 @@ namespace QuizJeFit.ViewModel
                                 else
                                 {
                                     int maxSeconds = Exercise.MaxResponseSeconds != 0 ? Exercise.MaxResponseSeconds : 1800;
-                                    int responseSecondsStep = maxSeconds / 10;
                                     int scoreStep = MaxScore / 10;
 
                                     if (ResponseSeconds >= maxSeconds)
                                         score = scoreStep;
                                     else
                                     {
-                                        int ceilingSeconds = ResponseSeconds / responseSecondsStep;
+                                        int ceilingSeconds = ResponseSeconds * 10 / maxSeconds;
                                         score = MaxScore - scoreStep * ceilingSeconds;
                                     }
                                 }
@@ -174,8 +173,9 @@ namespace QuizJeFit.ViewModel
                             if (h != null)
                                 h(this, new ExerciseFinishedEventArgs(this.Exercise.ID, solution, score));
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            await new ExtMessageDialog($"Het antwoord kan niet verwerkt worden: {ex.Message}", "Fout", "Sluiten").ShowAsync();
                         }
                     }
                     );

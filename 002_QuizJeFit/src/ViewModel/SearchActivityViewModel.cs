@@ -285,7 +285,7 @@ namespace QuizJeFit.ViewModel
                     if (score.Scores.Count > 0)
                     {
                         var res = await new ExtMessageDialog("Je hebt deze activiteit vroeger al eens gedaan en toen een of meer opdrachten/vragen afgehandeld.\n\nJe kan de activiteit nu verder doen maar de al afgewerkte opdrachten/vragen kunnen niet meer opgeroepen worden.", "Opgelet", "Ga toch verder", "Annuleer").ShowAsync();
-                        if (res != ContentDialog.ContentDialogResult.Primary) break;
+                        if (res == ContentDialog.ContentDialogResult.Primary) break;
                         goOn = false;
                         break;
                     }

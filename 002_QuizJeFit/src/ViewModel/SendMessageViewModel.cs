@@ -132,10 +132,10 @@ namespace QuizJeFit.ViewModel
                                         errorStr = result.ErrorStr;
                                     }
                                 }
-                            }
 
-                            //Dispatch message posted event
-                            ServicesBus.Instance.Events[UserMessagePostedEvent.ID].Dispatch(this, new UserMessagePostedEvent());
+                                //Dispatch message posted event
+                                ServicesBus.Instance.Events[UserMessagePostedEvent.ID].Dispatch(this, new UserMessagePostedEvent());
+                            }
                         }
 
                         if (isError)
