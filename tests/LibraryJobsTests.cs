@@ -177,6 +177,9 @@ namespace Tests
 
             Assert.Equal(1, ran);
             Assert.Equal(1, tapped);
+
+            OnUi(() => menu.ItemsSource = null);
+            Assert.Empty(Find<ContentButton>(menu));
         }
 
         [Fact]
@@ -320,6 +323,9 @@ namespace Tests
             menu.Add("A2", ancestorItem: "A");
             menu.Add("B", ancestorItem: "Menu");
             Assert.Equal(new[] { "Menu", "A", "A1", "A2", "B" }, menu.Items.Select(e => e.Item));
+
+            OnUi(() => view.Items = null);
+            Assert.Empty(Shown(view));
         }
 
         // 3. Layouts
@@ -350,6 +356,10 @@ namespace Tests
             Assert.Equal("d", grid.SelectedItem);
 
             OnUi(() => items.Clear());
+            Assert.Equal("Leeg", Assert.IsType<Label>(Assert.Single(grid.Children)).Text);
+
+            OnUi(() => grid.ItemsSource = new List<string> { "e" });
+            OnUi(() => grid.ItemsSource = null);
             Assert.Equal("Leeg", Assert.IsType<Label>(Assert.Single(grid.Children)).Text);
         }
 
@@ -434,6 +444,45 @@ namespace Tests
 
             Assert.Equal(new object[] { "beeld", "vlak" }, parameters);
             Assert.Equal(1, image.Scale);
+
+            // A finger that leaves the view before it lifts, or a cancelled touch, is no click; the colours come back
+            OnUi(() =>
+            {
+                Touch(view, TouchActionType.Pressed);
+                Touch(view, TouchActionType.Exited);
+                Touch(view, TouchActionType.Released);
+                Touch(view, TouchActionType.Pressed);
+                Touch(view, TouchActionType.Cancelled);
+            });
+            Assert.Equal(2, parameters.Count);
+            Assert.Equal(Color.Default, view.BackgroundColor);
+        }
+
+        [Fact]
+        public void Touch_AnimatedImageButtonsSideBySide()
+        {
+            var ticker = new ManualTicker();
+            ImageButton first = null, second = null;
+            Xamarin.Forms.Internals.Ticker.SetDefault(ticker);
+            try
+            {
+                OnUi(() =>
+                {
+                    first = new ImageButton();
+                    second = new ImageButton();
+                    new StackLayout { Children = { first, second } };
+                    first.AnimationType = 1;
+                    second.AnimationType = 1;
+                });
+
+                OnUi(() => ticker.Step(500));
+                Assert.Equal(1.5, first.Scale, 1);
+                Assert.Equal(1.5, second.Scale, 1);
+            }
+            finally
+            {
+                Xamarin.Forms.Internals.Ticker.SetDefault(null);
+            }
         }
 
         public class ManualTicker : Xamarin.Forms.Internals.Ticker
@@ -529,6 +578,10 @@ namespace Tests
 
             OnUi(() => vm.Selected = sports[0]);
             Assert.Equal(0, picker.SelectedIndex);
+
+            // A sport without a name is listed blank
+            OnUi(() => picker.ItemsSource = new List<Sport> { new Sport(), sports[1] });
+            Assert.Equal(new[] { "", "Fietsen" }, picker.Items);
         }
 
         [Fact]
@@ -547,14 +600,14 @@ namespace Tests
 
         // 5. MessageDialog
 
-        static MessageDialog ShowMessageDialog(out Task<LabeledCommand> result, int defaultIndex = 0)
+        static MessageDialog ShowMessageDialog(out Task<LabeledCommand> result, int defaultIndex = 0, int cancelIndex = 0)
         {
             MessageDialog dialog = null;
             Task<LabeledCommand> shown = null;
             Ui.Run(() => Task.FromResult(new Application()));
             OnUi(() =>
             {
-                dialog = new MessageDialog("Wijzigingen opslaan?", "Opslaan", "Ja", style: null) { DefaultCommandIndex = defaultIndex };
+                dialog = new MessageDialog("Wijzigingen opslaan?", "Opslaan", "Ja", style: null) { DefaultCommandIndex = defaultIndex, CancelCommandIndex = cancelIndex };
                 dialog.Commands.Add(new LabeledCommand("Nee") { Id = 1 });
                 shown = dialog.ShowAsync();
             });
@@ -577,9 +630,9 @@ namespace Tests
         }
 
         [Fact]
-        public async Task MessageDialog_BackKeyGivesDefaultCommand()
+        public async Task MessageDialog_BackKeyGivesCancelCommand()
         {
-            var dialog = ShowMessageDialog(out var result, 1);
+            var dialog = ShowMessageDialog(out var result, 0, 1);
 
             OnUi(() => dialog.SendBackButtonPressed());
 
@@ -908,6 +961,16 @@ namespace Tests
             (head, body) = Split(await deflate.ToBytesAsync());
             Assert.Equal("HTTP/1.1 404 Not Found\r\nServer: Eigen\r\nContent-Encoding: deflate\r\nContent-Length: " + body.Length + "\r\n", head);
             Assert.Equal(text, Decode(new ZLibStream(new MemoryStream(body), CompressionMode.Decompress)));
+
+            // A multipart part is encoded by its own header; a part of form fields has no bytes
+            var multipart = new HTTPResponseCommMessage { StatusCode = 200, ReasonPhrase = "OK", Content = new CommMessageContent { ContentHeaders = new List<KV>(), MultipartContent = new List<CommMessageContent>
+            {
+                new CommMessageContent { Bytes = text, ContentHeaders = new List<KV> { new KV("Content-Encoding", "gzip") } },
+                new CommMessageContent { ContentType = CommMessageContentType.UrlEncodedFormData, ContentHeaders = new List<KV>() }
+            } } };
+            (head, body) = Split(Split(await multipart.ToBytesAsync()).Body);
+            Assert.EndsWith("Content-Encoding: gzip\r\n", head);
+            Assert.Equal(new byte[] { 0x1F, 0x8B }, body.Take(2));
         }
 
         [Fact]

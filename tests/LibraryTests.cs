@@ -90,6 +90,15 @@ namespace Tests
             }
         }
 
+        public class TestMasterDetailPage : MasterDetailPage
+        {
+            public TestMasterDetailPage(object viewModel)
+            {
+                Master = new ContentPage { Title = "Menu" };
+                Detail = new NavigationPage(new TestPage(viewModel));
+            }
+        }
+
         static Application StartApp()
         {
             return Ui.Run(() => Task.FromResult(new Application()));
@@ -211,6 +220,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Navigation_PushGoesOnTheStackShown()
+        {
+            // a main page without navigation: the page opens in a new stack
+            var app = StartApp();
+            OpenMainPage(app, new TestViewModel(), false);
+            var vm = new TestViewModel();
+            Push(vm);
+            Assert.Same(vm, Assert.Single(Stack(app)).BindingContext);
+
+            // a master-detail main page whose Detail a page without history replaced
+            app = StartApp();
+            OnUi(() => new PageManagement(app, Color.Blue, Color.White));
+            Dispatch(new OpenMainPageEvent { ViewType = typeof(TestMasterDetailPage), ViewModel = new TestViewModel() });
+            var root = new TestViewModel();
+            Dispatch(new OpenContentPageEvent { ViewType = typeof(TestPage), ViewModel = root });
+            Push(vm);
+            var detail = (NavigationPage)((MasterDetailPage)app.MainPage).Detail;
+            Assert.Equal(new object[] { root, vm }, detail.Navigation.NavigationStack.Select(p => p.BindingContext));
+        }
+
+        [Fact]
         public void Navigation_InsertAndPop()
         {
             var app = StartApp();
@@ -315,6 +345,8 @@ namespace Tests
             Assert.True(result.IsCompleted);
             Assert.Equal(ContentDialog.ContentDialogResult.Content, await result);
             Assert.Equal(1, dialog.ActionIndex);
+            // as wide as the screen less a margin, in device-independent units
+            Assert.InRange(dialog.MinimumWidthRequest, 0, 640);
             Assert.Empty(PopupNavigation.PopupStack);
         }
 

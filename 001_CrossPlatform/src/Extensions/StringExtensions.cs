@@ -57,7 +57,7 @@ namespace CrossPlatform.Extensions
 			if (indexOpenParenthesis != -1)
 			{
 				var indexClosedParenthesis = input.LastIndexOf(')');
-				if (indexClosedParenthesis != -1)
+				if (indexClosedParenthesis > indexOpenParenthesis)
 				{
 					return input.Substring(indexOpenParenthesis + 1, indexClosedParenthesis - indexOpenParenthesis - 1);
 				}
@@ -72,7 +72,7 @@ namespace CrossPlatform.Extensions
 			if (indexOpenParenthesis != -1)
 			{
 				var indexClosedParenthesis = input.LastIndexOf(')');
-				if (indexClosedParenthesis != -1)
+				if (indexClosedParenthesis > indexOpenParenthesis)
 				{
 					return input.Substring(indexOpenParenthesis, indexClosedParenthesis - indexOpenParenthesis + 1);
 				}

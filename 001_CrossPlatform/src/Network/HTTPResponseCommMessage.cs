@@ -43,7 +43,7 @@ namespace CrossPlatform.Network
 
             if (Content.Bytes != null)
             {
-                messageBytes = await BytesContentToBytesAsync(Content.Bytes);
+                messageBytes = await BytesContentToBytesAsync(Content);
             }
             else if (Content.MultipartContent != null)
             {
@@ -105,11 +105,12 @@ namespace CrossPlatform.Network
             return headerBytes;
         }
 
-        private async Task<byte[]> BytesContentToBytesAsync(byte[] bytesContent)
+        private async Task<byte[]> BytesContentToBytesAsync(CommMessageContent content)
         {
+            var bytesContent = content.Bytes;
             var outcome = bytesContent;
 
-            var contentEncodingHeader = Content.ContentHeaders.FirstOrDefault(p => p.Key == "Content-Encoding");
+            var contentEncodingHeader = content.ContentHeaders.FirstOrDefault(p => p.Key == "Content-Encoding");
             if (contentEncodingHeader.Equals(default(KeyValuePair<string, string>)))
             {
                 contentEncodingHeader = Headers.FirstOrDefault(p => p.Key == "Content-Encoding");
@@ -173,12 +174,12 @@ namespace CrossPlatform.Network
 
                     default:
                         {
-                            bytesContent = await BytesContentToBytesAsync(entity.Bytes);
+                            bytesContent = await BytesContentToBytesAsync(entity);
                             break;
                         }
                 }
 
-                contentBytes.AddRange(bytesContent);
+                contentBytes.AddRange(bytesContent ?? new byte[0]);
 
                 if (entity.ContentType != CommMessageContentType.Multipart)
                 {

@@ -172,12 +172,12 @@ namespace CrossPlatform.Services
 				else
 					newPage = (Xamarin.Forms.Page)Activator.CreateInstance(ev.ViewType, ev.ViewModel);
 
-				if (ev.KeepPageHistory)
+				if (ev.KeepPageHistory && _navigationPage != null)
 				{
 					// Example: stack [A,B,C] with PagesToPopCount 2 gives index 1, so N is
 					// inserted before B giving [A,N,B,C]; two pops then leave [A,N].
 					int popCount = ev.PagesToPopCount;
-					if (popCount != 0 && _navigationPage != null)
+					if (popCount != 0)
 					{
 						// Insert new page and pop existing pages.
 						int index = _navigationPage.Navigation.NavigationStack.Count - popCount;
@@ -199,23 +199,24 @@ namespace CrossPlatform.Services
 				}
 				else
 				{
-					// Without history the new page becomes the root of a fresh stack that replaces
-					// the Detail or the app's MainPage.
+					// Without history, or without a stack to keep it in, the new page becomes the
+					// root of a fresh stack that replaces the Detail or the app's MainPage; later
+					// pages go on that stack.
 					NavigationPage page2 = new NavigationPage(newPage)
 					{
 						BarBackgroundColor = this._barBackgroundColor,
 						BarTextColor = this._barTextColor
 					};
+					_navigationPage = null;
+					_navigationPage = page2;
+					_navigationPage.Popped += OnNavigationPagePopped;
+					_navigationPage.PoppedToRoot += OnNavigationPagePoppedToRoot;
 					if (_masterDetailPage != null)
 					{
 						_masterDetailPage.Detail = page2;
 					}
 					else
 					{
-						_navigationPage = null;
-						_navigationPage = page2;
-						_navigationPage.Popped += OnNavigationPagePopped;
-						_navigationPage.PoppedToRoot += OnNavigationPagePoppedToRoot;
 						_app.MainPage = page2;
 					}
 				}
@@ -253,7 +254,7 @@ namespace CrossPlatform.Services
                 }
                 page = null;
             }
-			else
+			else if (_navigationPage != null)
 			{
 				// Pop the navigation.
 				existingPage = await _navigationPage.Navigation.PopAsync();

@@ -20,16 +20,16 @@ namespace CrossPlatform.Timer
 				var tuple = (Tuple<Action<object>, object>)s;
 				while (!IsCancellationRequested)
 				{
-					// When true, the callback runs inline. When false, it runs on a thread-pool
-					// task that is also awaited, so in both cases the period delay begins only
-					// after the callback returns.
+					// When true, the callback runs inline, so the period delay begins only after it
+					// returns. When false, it runs on a thread-pool task that is not awaited, so the
+					// period delay begins at once.
 					if (waitForCallbackBeforeNextPeriod)
 					{
 						tuple.Item1.Invoke(tuple.Item2);
 					}
 					else
 					{
-						await Task.Run(() => { tuple.Item1.Invoke(tuple.Item2); });
+						_ = Task.Run(() => { tuple.Item1.Invoke(tuple.Item2); });
 					}
 					await Task.Delay(millisecondsPeriod, Token).ConfigureAwait(false);
 				}

@@ -137,7 +137,7 @@ namespace CrossPlatform.UI.Controls
                             StringComparison.OrdinalIgnoreCase));
                         if (prop != null)
                         {
-                            textItem = prop.GetValue(item).ToString();
+                            textItem = prop.GetValue(item)?.ToString() ?? string.Empty;
                         }
                         else
                         {

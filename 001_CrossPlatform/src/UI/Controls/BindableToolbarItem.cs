@@ -11,7 +11,7 @@ namespace CrossPlatform.UI.Controls
 		}
 
 		public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(
-				nameof(BindableToolbarItem),
+				nameof(IsVisible),
 				typeof(bool),
 				typeof(ToolbarItem),
 				defaultValue: true,
@@ -38,7 +38,7 @@ namespace CrossPlatform.UI.Controls
 			var tollBarItem = bindable as BindableToolbarItem;
 			if (tollBarItem != null)
 			{
-				var toolbarItems = ((ContentPage)tollBarItem.Parent).ToolbarItems;
+				var toolbarItems = ((Page)tollBarItem.Parent).ToolbarItems;
 				if (((bool)newvalue) && !toolbarItems.Contains(tollBarItem))
 				{
 					Device.BeginInvokeOnMainThread(() => toolbarItems.Add(tollBarItem));

@@ -12,10 +12,10 @@ namespace CrossPlatform.UI.Controls
         public ChooseActionDialog(string title, string cancelText, params string[] buttonTexts)
             : base()
         {
-            Size pixels = Device.Info.PixelScreenSize;
+            Size screenSize = Device.Info.ScaledScreenSize;
             MinimumWidthRequest = Device.Info.CurrentOrientation == DeviceOrientation.Portrait
-                ? pixels.Width - 40
-                : pixels.Height - 40;
+                ? screenSize.Width - 40
+                : screenSize.Height - 40;
             DialogTitleColor = Color.FromRgb(16, 16, 16);
             Title = title;
             PrimaryButtonText = cancelText;

@@ -97,6 +97,7 @@ namespace CrossPlatform.UI.Controls
                         break;
 
                     case TouchActionType.Pressed:
+                        _isEntered = true;
                         this._bgColor = this.BackgroundColor;
                         this.BackgroundColor = Color.FromRgba(200, 200, 200, 64);
                         this._fgColor = this.ForegroundColor;
@@ -104,8 +105,13 @@ namespace CrossPlatform.UI.Controls
                         break;
 
                     case TouchActionType.Released:
+                    case TouchActionType.Cancelled:
                         this.BackgroundColor = this._bgColor;
                         this.ForegroundColor = this._fgColor;
+
+                        // A cancelled touch, or one lifted outside the view, is no click
+                        if (args.Type == TouchActionType.Cancelled || !_isEntered)
+                            break;
 
                         if (this.Command != null)
                         {

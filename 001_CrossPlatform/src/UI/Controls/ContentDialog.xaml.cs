@@ -93,12 +93,13 @@ namespace CrossPlatform.UI.Controls
             set => SetValue(ViewProperty, value);
         }
         /// <summary>
-        /// Forwards to ViewAssigned; the cast with ?. ignores any bindable that is not a
-        /// ContentDialog.
+        /// Takes the previous view out and forwards to ViewAssigned; the cast with ?. ignores any
+        /// bindable that is not a ContentDialog.
         /// </summary>
         public static new void OnViewChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var self = bindable as ContentDialog;
+            self?.ContentStackLayout.Children.Remove(oldValue as View);
             self?.ViewAssigned();
         }
 
@@ -153,10 +154,10 @@ namespace CrossPlatform.UI.Controls
 
         protected async Task OpenDialogAsync()
         {
-            // The page is pushed first; only then is _tcs created and awaited until one of the
-            // close paths completes it.
-            await PopupNavigation.PushAsync(this, true);
+            // _tcs is created before the page is pushed, so a close during the push animation
+            // completes it; it is awaited until one of the close paths completes it.
             _tcs = new TaskCompletionSource<bool>();
+            await PopupNavigation.PushAsync(this, true);
             await _tcs.Task;
         }
         protected async Task CloseDialogAsync()
@@ -169,8 +170,7 @@ namespace CrossPlatform.UI.Controls
 
         private void ViewAssigned()
         {
-            // Inserting at index 0 puts the view before the layout's existing children; each
-            // assignment inserts again.
+            // Inserting at index 0 puts the view before the layout's existing children.
             ContentStackLayout.Children.Insert(0, View);
         }
 
@@ -200,9 +200,9 @@ namespace CrossPlatform.UI.Controls
         protected override bool OnBackgroundClicked()
         {
             // Closes with the current Result, which is Secondary unless a button handler changed
-            // it.
+            // it. The dialog closes itself, so the plug-in is told not to remove it again.
             CloseDialogAsync();
-            return base.OnBackgroundClicked();
+            return false;
         }
 
         protected async void OnPrimaryClicked(object sender, EventArgs args)

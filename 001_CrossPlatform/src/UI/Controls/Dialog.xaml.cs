@@ -36,8 +36,8 @@ namespace CrossPlatform.UI.Controls
 
         protected async Task OpenDialogAsync()
         {
-            await PopupNavigation.PushAsync(this);
             _tcs = new TaskCompletionSource<bool>();
+            await PopupNavigation.PushAsync(this);
             await _tcs.Task;
         }
 
@@ -85,8 +85,9 @@ namespace CrossPlatform.UI.Controls
 
         protected override bool OnBackgroundClicked()
         {
+            // The dialog closes itself, so the plug-in is told not to remove it again.
             CloseDialogAsync();
-            return base.OnBackgroundClicked();
+            return false;
         }
     }
 }

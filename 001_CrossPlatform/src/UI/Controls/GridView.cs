@@ -128,9 +128,9 @@ namespace CrossPlatform.UI.Controls
                 {
                     notifyCollection.CollectionChanged += OnItemsCollectionChanged;
                 }
-
-                SetupChildren();
             }
+
+            SetupChildren();
         }
 
         private void OnItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

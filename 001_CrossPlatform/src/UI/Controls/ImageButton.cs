@@ -122,7 +122,7 @@ namespace CrossPlatform.UI.Controls
             var parent = Parent as IAnimatable;
             if (_animation == null)
             {
-                _buttonAnimationName = "ImageButtonAnimation";
+                _buttonAnimationName = "ImageButtonAnimation" + Id;
                 _animation = new Animation(
                     (v) => this.Scale = v,
                     1,

@@ -111,8 +111,8 @@ namespace CrossPlatform.UI.Controls
 
         protected async Task OpenDialogAsync()
         {
-            await PopupNavigation.PushAsync(this);
             _tcs = new TaskCompletionSource<bool>();
+            await PopupNavigation.PushAsync(this);
             await _tcs.Task;
         }
 
@@ -172,14 +172,17 @@ namespace CrossPlatform.UI.Controls
 
         protected override bool OnBackButtonPressed()
         {
+            Result = Commands[CancelCommandIndex];
             CloseDialogAsync();
             return true;
         }
 
         protected override bool OnBackgroundClicked()
         {
+            // The dialog closes itself, so the plug-in is told not to remove it again.
+            Result = Commands[CancelCommandIndex];
             CloseDialogAsync();
-            return base.OnBackgroundClicked();
+            return false;
         }
     }
 }

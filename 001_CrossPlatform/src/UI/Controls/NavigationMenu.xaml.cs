@@ -38,6 +38,8 @@ namespace CrossPlatform.UI.Controls
         public static new void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var self = bindable as NavigationMenu;
+            if (self != null && oldValue is ObservableCollection<MenuItemViewModel> oldItems)
+                oldItems.CollectionChanged -= self.Items_CollectionChanged;
             self?.ItemsListAssigned();
         }
 
@@ -51,7 +53,8 @@ namespace CrossPlatform.UI.Controls
         private void ItemsListAssigned()
         {
             // Subscribing means later adds, removals or moves rebuild the panel.
-            ItemsSource.CollectionChanged += Items_CollectionChanged;
+            if (ItemsSource != null)
+                ItemsSource.CollectionChanged += Items_CollectionChanged;
             PopulateMenuItemsPanel();
         }
 
@@ -66,6 +69,8 @@ namespace CrossPlatform.UI.Controls
             // Clearing first keeps the rule of one button per item in the same order, which
             // MenuItemBttn_Clicked relies on to find the entry.
             MenuItemsPanel.Children.Clear();
+            if (ItemsSource == null)
+                return;
 
             foreach (MenuItemViewModel item in ItemsSource)
             {

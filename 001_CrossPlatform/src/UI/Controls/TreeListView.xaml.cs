@@ -33,6 +33,8 @@ namespace CrossPlatform.UI.Controls
 			TreeListView view = bindable as TreeListView;
 			if(view != null)
 			{
+				if (oldValue is ObservableCollection<ViewModel.TreeViewItemViewModel> oldItems)
+					oldItems.CollectionChanged -= view.Items_CollectionChanged;
 				view.ItemsListAssigned();
 			}
 		}
@@ -108,7 +110,8 @@ namespace CrossPlatform.UI.Controls
 
 		private void ItemsListAssigned()
 		{
-			Items.CollectionChanged += Items_CollectionChanged;
+			if (Items != null)
+				Items.CollectionChanged += Items_CollectionChanged;
 			PopulateListViewItemsSource();
 		}
 
@@ -140,6 +143,8 @@ namespace CrossPlatform.UI.Controls
 		private void PopulateListViewItemsSource()
 		{
 			ListViewItemsSource.Clear();
+			if (Items == null)
+				return;
 			foreach (var item in Items)
 			{
 				if (!item.IsHiddenByParent)
