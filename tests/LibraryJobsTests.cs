@@ -993,6 +993,7 @@ namespace Tests
             Assert.Equal(-1, message.FindHttpHeader("Accept", 21, out _));
             Assert.Equal(21, message.FindHttpHeaderAt(21, out var name, out value));
             Assert.Equal(("Host", " a"), (name, value));
+            Assert.Equal(-1, message.FindHttpHeaderAt(0, out name, out _));
             Assert.Equal(52, message.Locate(Encoding.ASCII.GetBytes("body")));
             Assert.Equal(Encoding.ASCII.GetBytes("abcd"), Encoding.ASCII.GetBytes("ab").Concat(Encoding.ASCII.GetBytes("cd")));
         }

@@ -79,7 +79,7 @@ namespace CrossPlatform.Extensions
 			if(crlf == start)
 				return crlf;
 			
-			for (int i = start; i < stream.Length; i++) {
+			for (int i = start; i < crlf; i++) {
 				if (stream [i] == HttpConstants.ColonByte) {
 					// Extract header name and value
 					headerName = HttpConstants.DefaultHttpEncoding.GetString (stream, start, i - start);
