@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace CrossPlatform.UI.Controls
-{
-	public partial class ResponsiveLayout : ResponsiveLayoutBase
-	{
-	}
-}
