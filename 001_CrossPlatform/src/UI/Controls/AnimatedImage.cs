@@ -61,18 +61,18 @@ namespace CrossPlatform.UI.Controls
 			{
 				switch(AnimationType)
 				{
-					case 0:	// none
+					case (int)AnimatedImageAnimationType.AnimationNone:
 						if(_animation != null)
 						{
 							parent.AbortAnimation(_animationName);
 						}
 						break;
 
-					case 1:	// scale
+					case (int)AnimatedImageAnimationType.AnimationScale:
                         animateScale();
 						break;
 
-					case 2:	// rotation-y
+					case (int)AnimatedImageAnimationType.AnimationRotateY:
                         animateRotationY();
 						break;
 				}

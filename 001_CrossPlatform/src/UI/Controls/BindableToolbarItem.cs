@@ -35,17 +35,17 @@ namespace CrossPlatform.UI.Controls
 			if (obj != null && obj.Parent == null)
 				return;
 
-			var tollBarItem = bindable as BindableToolbarItem;
-			if (tollBarItem != null)
+			var toolbarItem = bindable as BindableToolbarItem;
+			if (toolbarItem != null)
 			{
-				var toolbarItems = ((Page)tollBarItem.Parent).ToolbarItems;
-				if (((bool)newvalue) && !toolbarItems.Contains(tollBarItem))
+				var toolbarItems = ((Page)toolbarItem.Parent).ToolbarItems;
+				if (((bool)newvalue) && !toolbarItems.Contains(toolbarItem))
 				{
-					Device.BeginInvokeOnMainThread(() => toolbarItems.Add(tollBarItem));
+					Device.BeginInvokeOnMainThread(() => toolbarItems.Add(toolbarItem));
 				}
-				else if (!((bool)newvalue) && toolbarItems.Contains(tollBarItem))
+				else if (!((bool)newvalue) && toolbarItems.Contains(toolbarItem))
 				{
-					Device.BeginInvokeOnMainThread(() => toolbarItems.Remove(tollBarItem));
+					Device.BeginInvokeOnMainThread(() => toolbarItems.Remove(toolbarItem));
 				}
 			}
 		}

@@ -115,8 +115,7 @@ namespace CrossPlatform.UI.Controls
 
                         if (this.Command != null)
                         {
-                            var param = this.CommandParameter;
-                            this.Command.Execute(param);
+                            this.Command.Execute(this.CommandParameter);
                         }
 
                         if (Clicked != null)
@@ -141,8 +140,7 @@ namespace CrossPlatform.UI.Controls
 
             if (this.Command != null)
             {
-                var param = this.CommandParameter;
-                this.Command.Execute(param);
+                this.Command.Execute(this.CommandParameter);
             }
 
             if (Clicked != null)

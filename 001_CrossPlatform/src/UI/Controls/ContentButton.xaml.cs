@@ -33,7 +33,7 @@ namespace CrossPlatform.UI.Controls
             defaultValue: null);
         public object CommandParameter
         {
-            get { return (object)GetValue(CommandParameterProperty); }
+            get { return GetValue(CommandParameterProperty); }
             set { SetValue(CommandParameterProperty, value); }
         }
 

@@ -76,8 +76,7 @@ namespace CrossPlatform.UI.Controls
                         await this.ScaleTo(1, 50, Easing.Linear);
                         if (this.Command != null)
                         {
-                            var commandParameter = CommandParameter;
-                            this.Command.Execute(commandParameter);
+                            this.Command.Execute(CommandParameter);
                         }
                         Clicked?.Invoke(this, new EventArgs());
                         break;
@@ -102,15 +101,15 @@ namespace CrossPlatform.UI.Controls
             {
                 switch (this.AnimationType)
                 {
-                    case 0: // none
+                    case (int)ImageButtonAnimationType.AnimationNone:
                         if (_animation != null)
                         {
                             parent.AbortAnimation(_buttonAnimationName);
                             _animation = null;
                         }
                         break;
-                    // 1 repeatedly scales up to twice the size
-                    case 1:
+                    // repeatedly scales up to twice the size
+                    case (int)ImageButtonAnimationType.AnimationScale:
                         this.animateScale();
                         break;
                 }

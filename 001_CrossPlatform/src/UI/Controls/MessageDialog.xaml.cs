@@ -127,16 +127,16 @@ namespace CrossPlatform.UI.Controls
             // Add buttons
             foreach (var command in Commands)
             {
-                var label = new Button();
-                label.BindingContext = command;
-                label.Text = command.Label.ToUpper();
-                label.BorderRadius = (int)this.DialogFrame.CornerRadius / 4;
-                label.BorderWidth = 1;
-                label.BorderColor = _buttonBackgroundColor != default(Color) ? _buttonBackgroundColor : Color.Transparent;
-                label.TextColor = _buttonTextColor != default(Color) ? _buttonTextColor : Color.FromRgb(0, 66, 117);
-                label.BackgroundColor = _buttonBackgroundColor != default(Color) ? _buttonBackgroundColor : Color.Transparent;
-                label.Clicked += Bttn_Clicked;
-                this.ButtonsPanel.Children.Add(label);
+                var button = new Button();
+                button.BindingContext = command;
+                button.Text = command.Label.ToUpper();
+                button.BorderRadius = (int)this.DialogFrame.CornerRadius / 4;
+                button.BorderWidth = 1;
+                button.BorderColor = _buttonBackgroundColor != default(Color) ? _buttonBackgroundColor : Color.Transparent;
+                button.TextColor = _buttonTextColor != default(Color) ? _buttonTextColor : Color.FromRgb(0, 66, 117);
+                button.BackgroundColor = _buttonBackgroundColor != default(Color) ? _buttonBackgroundColor : Color.Transparent;
+                button.Clicked += Bttn_Clicked;
+                this.ButtonsPanel.Children.Add(button);
             }
 
             Result = Commands[DefaultCommandIndex];

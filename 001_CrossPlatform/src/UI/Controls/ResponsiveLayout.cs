@@ -101,7 +101,7 @@ namespace CrossPlatform.UI.Controls
 				var mcIndex = 0;
 				foreach (var columnInfo in rowInfo.Columns)
 				{
-					var adjWidth = (widthConstraint - (rowInfo.MaxColumnsCount - 1) * colSpacing) / numberOfColumns * (columnInfo).Span - columnInfo.Left - columnInfo.Right;
+					var adjWidth = (widthConstraint - (rowInfo.MaxColumnsCount - 1) * colSpacing) / numberOfColumns * columnInfo.Span - columnInfo.Left - columnInfo.Right;
 					var childRequest = columnInfo.Element.Measure(adjWidth, double.PositiveInfinity);
 					columnInfo.Size = new Size(childRequest.Request.Width, childRequest.Request.Height);
 					rowMaxSize = Math.Max(rowMaxSize, childRequest.Request.Height);

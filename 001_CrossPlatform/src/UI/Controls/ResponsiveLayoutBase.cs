@@ -120,8 +120,7 @@ namespace CrossPlatform.UI.Controls
 
 				foreach (var colInfo in rowInfo.Columns)
 				{
-					var childRequestSize = colInfo.Size;
-					var childW = childRequestSize.Width;
+					var childW = colInfo.Size.Width;
 					var childH = colInfo.Size.Height;
 
 					// The child is placed at its column start plus its Left/Top offsets, using its

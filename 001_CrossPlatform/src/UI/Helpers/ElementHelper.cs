@@ -22,18 +22,18 @@ namespace CrossPlatform.UI.Helpers
                 action.Invoke(element);
             }
 
-            var combineCell = view as Layout;
+            var layout = view as Layout;
 
-            if (combineCell != null)
+            if (layout != null)
             {
                 StringExtensions.LogInfo($"searching children of {view.GetType().Name}");
 
-                foreach (Element e in combineCell.Children)
+                foreach (Element e in layout.Children)
                 {
                     ApplyToAllNested(e, action, true);
                 }
 
-                combineCell.ChildAdded += (s, e) =>
+                layout.ChildAdded += (s, e) =>
                 {
                     StringExtensions.LogInfo("child added");
                     ApplyToAllNested(e.Element, action, true);
