@@ -17,7 +17,7 @@ namespace QuizJeFit.Helpers
             }
             else
             {
-                await new ExtMessageDialog(response.LoginResultToDescription(), "Fout", "Sluiten").ShowAsync();
+                await new ExtMessageDialog(response.DeRegisterResultToDescription(), "Fout", "Sluiten").ShowAsync();
             }
         }
     }

@@ -125,7 +125,6 @@ namespace QuizJeFit.Service
                         content.Add(stringContent, parm.Key);
                     }
 
-                    IMedia inst = CrossMedia.Current;
                     int imgCnt = 0;
                     foreach (var mediaFile in mediaFiles)
                     {

@@ -109,7 +109,7 @@ namespace QuizJeFit.ViewModel
                         async (o) =>
                         {
                             // activities that don't have to be fetched from Apollo can be started immediately
-                            if (Activity.ActivityType != 0 || Activity.NeedsRegistration)
+                            if (Activity.ActivityType != (int)ApiActivityType.ActivityWithExercises || Activity.NeedsRegistration)
                             {
                                 StartActivity();
                             }

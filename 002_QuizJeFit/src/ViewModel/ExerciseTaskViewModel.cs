@@ -199,7 +199,7 @@ namespace QuizJeFit.ViewModel
 
             //Take one second off for every second spent
             _progressTimer = new Timer(
-                new Action<object>(state =>
+                state =>
                     {
                         ResponseSeconds++;
                         if (Exercise.MaxResponseSeconds != 0 && ResponseSeconds >= Exercise.MaxResponseSeconds)
@@ -220,8 +220,7 @@ namespace QuizJeFit.ViewModel
                                     h(this, new ExerciseFinishedEventArgs(this.Exercise.ID, null, 0));
                             });
                         }
-                    }
-                ),
+                    },
                 "timer",
                 1000,
                 1000,

@@ -174,7 +174,7 @@ namespace QuizJeFit.ViewModel
                 if (LocationResult.AllExercisesFinished)
                 {
                     OnPropertyChanged("AllFinished");
-                    var sEvent = new LocationExerciseTasksProgressEvent() { LocationID = Location.ID, FinishedExerciseID = (int)0 };
+                    var sEvent = new LocationExerciseTasksProgressEvent() { LocationID = Location.ID, FinishedExerciseID = 0 };
                     ServicesBus.Instance.Events[LocationExerciseTasksProgressEvent.ID].Dispatch(this, sEvent);
                 }
             }

@@ -128,7 +128,6 @@ namespace QuizJeFit.ViewModel
             {
                 if (SetProperty(ref _selectedActivity, value))
                 {
-                    var act = _selectedActivity;
                     OnPropertyChanged("CanInstallActivity");
                     OnPropertyChanged("InstallText");
                 }
@@ -155,7 +154,6 @@ namespace QuizJeFit.ViewModel
             {
                 if (SetProperty(ref _selectedRoute, value))
                 {
-                    var act = _selectedRoute;
                     OnPropertyChanged("CanInstallActivity");
                     OnPropertyChanged("InstallText");
                 }

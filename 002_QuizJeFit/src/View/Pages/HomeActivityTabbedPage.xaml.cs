@@ -2,6 +2,7 @@ using CrossPlatform.Services;
 using CrossPlatform.UI.Pages;
 using Plugin.Geolocator;
 using QuizJeFit.ViewModel;
+using quizjefit.braromex.Models.Api;
 using System;
 using System.Diagnostics;
 using TabbedPageExt;
@@ -41,7 +42,7 @@ namespace QuizJeFit.View.Pages
 			ServicesBus.Instance.Events [CrossPlatform.Event.PageRemovedEvent.ID].OnEvent += OnPageRemovedEvent;
 
 			Title = viewModel.Activity.Name;
-			MaxTabs = viewModel.Activity.ActivityType == 0 ? 4 : 3;
+			MaxTabs = viewModel.Activity.ActivityType == (int)ApiActivityType.ActivityWithExercises ? 4 : 3;
 
 			ActivityRouteViewModel actRouteVM = new ActivityRouteViewModel (viewModel.Activity, viewModel.ActivityLog);
 			_routePage = (ActivityRoutePage)Activator.CreateInstance (typeof (ActivityRoutePage), new object [] { actRouteVM });
@@ -56,7 +57,7 @@ namespace QuizJeFit.View.Pages
 			_routeTabPage.TabPageUnselected += RouteTabPage_TabPageUnselected;
 			TabPages.Add (_routeTabPage);
 
-			if (viewModel.Activity.ActivityType == 0) {
+			if (viewModel.Activity.ActivityType == (int)ApiActivityType.ActivityWithExercises) {
 				ActivityScoreViewModel scoreViewModel = null;
 				TabPage scoreTabPage = new TabPage (
 					"Opgaven",

@@ -100,7 +100,7 @@ namespace QuizJeFit.View.Views
 			Xamarin.Forms.View elementContainer = null;
 			if (!String.IsNullOrEmpty(fragment.ImageUrl))
 			{
-				double widthFactor = fragment.WidthFactor == 0 ? 1 : ((double)fragment.WidthFactor / 100);
+				double widthFactor = fragment.WidthFactor == 0 ? 1 : (fragment.WidthFactor / 100);
 				double ratio = fragment.ImageAspectRatio == 0 ? 1 : fragment.ImageAspectRatio;
 				double colWidth = (parent.Width - cLRMargin - 4) / 12 * (_orientationMode == OrientationMode.Portrait ? spanPortrait : spanLandscape) * widthFactor;
 

@@ -15,7 +15,7 @@ namespace quizjefit.braromex.Models.Api
         public DeRegisterUserResult DeRegisterResult { get; set; }
         public String ErrorStr { get; set; }
 
-        public String LoginResultToDescription()
+        public String DeRegisterResultToDescription()
         {
             switch (DeRegisterResult)
             {
