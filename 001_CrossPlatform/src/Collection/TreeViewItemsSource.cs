@@ -32,7 +32,7 @@ namespace CrossPlatform.Collection
             get { return _items; }
             set
             {
-                SetProperty<ObservableCollection<CrossPlatform.ViewModel.TreeViewItemViewModel>>(ref _items, value);
+                SetProperty(ref _items, value);
             }
         }
 

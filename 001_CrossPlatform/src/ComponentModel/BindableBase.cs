@@ -32,7 +32,6 @@ namespace CrossPlatform.ComponentModel
 
             if (eventHandler != null)
             {
-                var target = eventHandler.Target;
                 eventHandler(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
 

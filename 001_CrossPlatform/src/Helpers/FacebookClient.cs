@@ -61,7 +61,7 @@ namespace CrossPlatform.Helpers
         public static async Task<FacebookUserProfile> GetFacebookProfileAsync(string accessToken)
         {
 
-            var facebookProfile = default(FacebookUserProfile);
+            FacebookUserProfile facebookProfile = null;
             var requestUrl =
                 GraphBaseAddress + "/v2.7/me/?fields=name,id,email,picture,location,locale,cover,age_range,birthday,devices,first_name,last_name,gender,hometown,is_verified,languages&access_token=" +
                 accessToken;

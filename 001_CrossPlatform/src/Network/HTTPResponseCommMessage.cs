@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CrossPlatform.Extensions;
 using CrossPlatform.Compression.CompressionEncoders;
+using CrossPlatform.Constants;
 using CrossPlatform.Logging;
 
 namespace CrossPlatform.Network
@@ -47,8 +48,7 @@ namespace CrossPlatform.Network
             }
             else if (Content.MultipartContent != null)
             {
-                var g = Guid.NewGuid();
-                mpBoundary = g.ToString();
+                mpBoundary = Guid.NewGuid().ToString();
                 messageBytes = await MultipartContentToBytesAsync(Content.MultipartContent, mpBoundary);
             }
 
@@ -183,8 +183,8 @@ namespace CrossPlatform.Network
 
                 if (entity.ContentType != CommMessageContentType.Multipart)
                 {
-                    contentBytes.Add(0x0D);
-                    contentBytes.Add(0x0A);
+                    contentBytes.Add(HttpConstants.CRByte);
+                    contentBytes.Add(HttpConstants.LFByte);
                 }
             }
 

@@ -110,7 +110,7 @@ namespace CrossPlatform.Services
 
 			// After popping, the page still shown is the stack's current page, or the bare
 			// MainPage when there was no stack.
-			existingPage = (_navigationPage != null) ? ((Xamarin.Forms.NavigationPage)_navigationPage).CurrentPage : _app.MainPage;
+			existingPage = (_navigationPage != null) ? _navigationPage.CurrentPage : _app.MainPage;
 			if ((existingPage != null) && (existingPage.BindingContext != null))
 			{
 				// Passing BindingContext as receiver makes the bus call only handlers whose target
@@ -202,22 +202,22 @@ namespace CrossPlatform.Services
 					// Without history, or without a stack to keep it in, the new page becomes the
 					// root of a fresh stack that replaces the Detail or the app's MainPage; later
 					// pages go on that stack.
-					NavigationPage page2 = new NavigationPage(newPage)
+					NavigationPage newNavigationPage = new NavigationPage(newPage)
 					{
 						BarBackgroundColor = this._barBackgroundColor,
 						BarTextColor = this._barTextColor
 					};
 					_navigationPage = null;
-					_navigationPage = page2;
+					_navigationPage = newNavigationPage;
 					_navigationPage.Popped += OnNavigationPagePopped;
 					_navigationPage.PoppedToRoot += OnNavigationPagePoppedToRoot;
 					if (_masterDetailPage != null)
 					{
-						_masterDetailPage.Detail = page2;
+						_masterDetailPage.Detail = newNavigationPage;
 					}
 					else
 					{
-						_app.MainPage = page2;
+						_app.MainPage = newNavigationPage;
 					}
 				}
 

@@ -63,14 +63,12 @@ namespace CrossPlatform.Services
 				Logger.Instance.TraceEvent(TraceEventType.Information, 0, string.Format("No service available for {0}", sEvent.ToString()));
 				return;
 			}
-			var l = OnEvent.GetInvocationList();		
+			var handlers = OnEvent.GetInvocationList();		
             
-            var traceVerbose = ServicesBus.Instance.DebugEnabled;
-			
-			foreach (EventDelegate l2 in l)
+			foreach (EventDelegate handler in handlers)
 			{
-                if(receiver == null || l2.Target == receiver)
-				    l2(sender, sEvent);
+                if(receiver == null || handler.Target == receiver)
+				    handler(sender, sEvent);
 			}
 		}
 
