@@ -1,5 +1,5 @@
 /*
- * The library's other jobs (issue 5): menus, tree list, layouts, touch controls, MessageDialog,
+ * The library's other jobs: menus, tree list, layouts, touch controls, MessageDialog,
  * messages for the wire, files, network, logging, service location, commands and helpers.
  * Where the library expects the platform to hand in an implementation, a small class below does.
  */
