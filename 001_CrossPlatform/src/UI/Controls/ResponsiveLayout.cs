@@ -97,17 +97,12 @@ namespace CrossPlatform.UI.Controls
 				rowInfo.MaxColumnsCount = rowInfo.Columns.Count;
 
 				double rowMaxSize = 0.0;
-				double rowMinSize = 0.0;
-				var mcIndex = 0;
 				foreach (var columnInfo in rowInfo.Columns)
 				{
 					var adjWidth = (widthConstraint - (rowInfo.MaxColumnsCount - 1) * colSpacing) / numberOfColumns * columnInfo.Span - columnInfo.Left - columnInfo.Right;
 					var childRequest = columnInfo.Element.Measure(adjWidth, double.PositiveInfinity);
 					columnInfo.Size = new Size(childRequest.Request.Width, childRequest.Request.Height);
 					rowMaxSize = Math.Max(rowMaxSize, childRequest.Request.Height);
-					rowMinSize = Math.Max(rowMinSize, childRequest.Minimum.Height);
-
-					++mcIndex;
 				}
 				rowInfo.Height = rowMaxSize + rowSpacing;
 				info.Rows.Add(rowInfo);
